@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FBLoginButtonPressEvent : MonoBehaviour
+{
+    public void OnClick()
+    {
+        UCFacebook.Instance.OpenLoginPrompt();   
+    }
+}

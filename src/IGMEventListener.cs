@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IGMEventListener 
+{
+	void EventFired(GMEvent e);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IListSelectable
+{
+    string GetListSelectableString(int mode);
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum LevelState { Starting, Playing, Lost, Won, Paused };

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PatrolTester : MonoBehaviour 
+{
+	private Patrol patA, patB;
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum TilesetDownloadState { NoDownloadStarted, DownloadingList, DownloadingTiles, DownloadComplete, Error };

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum UploadState { NotStarted, Uploading, Completed, Error };
