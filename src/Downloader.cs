@@ -1,14 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum DownloadState
-{
-    NotStarted,
-    Downloading,
-    Error,
-    Completed
-}
-
 public class Downloader : MonoBehaviour
 {
     private DownloadState state;

@@ -378,7 +378,7 @@ public class LevelEditorGUI : MonoBehaviour, IGMEventListener
 		Security security = levelEditor.ObstacleOnSelectedTile();
 		
 		if (currentlySelectedEditableObject == defaultSecurityMenu && security) {
-			SetCurrentlySelectedObject(security);
+			SetCurrentlySelectedObject((ISelectEditable)security);
 		}
 		
 		if (currentlySelectedEditableObject != null) {

@@ -4,8 +4,6 @@ using System.IO;
 using System.Xml;
 using System.Text;
 
-// Callable States
-public enum UploadState { NotStarted, Uploading, Error, Completed, }
 
 // Script attached to object, handles level uploading and progress reporting
 public class LevelUploader : MonoBehaviour

@@ -122,7 +122,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 	}
 	
 	void Start () {
-		if (LoginManager.Instance.LoginAccessLevel == LoginManager.AccessLevel.none) {
+		if (LoginManager.Instance.LoginAccessLevel == LoginManager.AccessLevel.Unauthenticated) {
 			TransitionToScreen(MainMenuScreen.SplashUC);
 		} else {
 			screenHistoryStack.Push(MainMenuScreen.Login);
@@ -187,7 +187,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 				textp = LoginManager.Instance.Password;
 			}
 			
-			if (LoginManager.Instance.LoginAccessLevel != LoginManager.AccessLevel.none) {
+			if (LoginManager.Instance.LoginAccessLevel != LoginManager.AccessLevel.Unauthenticated) {
 				LoginManager.Instance.LogOut();
 			}
 			break;
@@ -558,7 +558,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 			}
 			
 			// Return
-			if (LoginManager.Instance.LoginAccessLevel != LoginManager.AccessLevel.none) {
+			if (LoginManager.Instance.LoginAccessLevel != LoginManager.AccessLevel.Unauthenticated) {
 				TransitionToScreen(MainMenuScreen.Menu);
 			}
 		
@@ -618,7 +618,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 			}
 			
 			// Return
-			if (LoginManager.Instance.LoginAccessLevel != LoginManager.AccessLevel.none) {
+			if (LoginManager.Instance.LoginAccessLevel != LoginManager.AccessLevel.Unauthenticated) {
 				TransitionToScreen(MainMenuScreen.Menu);
 			}
 		

@@ -23,6 +23,10 @@ public class SingleSelectScrollList
     {
     }
 
+    public SingleSelectScrollList( Rect bRect, float vertPadding ) : this( bRect, vertPadding, null, null )
+    {
+    }
+
     public IListSelectable DrawList( List<IListSelectable> objectList, IListSelectable currentlySelected,
                                      int mode, out bool changed )
     {

@@ -1,0 +1,96 @@
+// The scenes of the game, built in code as the Unity scenes would hold them: only the objects the
+// scripts find, look up or need, named as the scripts name them, with their public fields wired
+// as the inspector would.
+using System;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	public static void Register()
+	{
+		Engine.RegisterScene("Intro", Intro);
+		Engine.RegisterScene("MenuExperiment", MenuExperiment);
+	}
+
+	/// <summary>A new object under a parent (or at the root), with the given components.</summary>
+	public static GameObject Make(string name, Transform parent, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent;
+			go.transform.localPosition = Vector3.zero;
+			go.layer = parent.gameObject.layer;
+		}
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	/// <summary>The NGUI root with its orthographic UI camera; widgets go under "Camera/Anchor".</summary>
+	public static Transform UIRootWithAnchor()
+	{
+		GameObject root = Make("UI Root (2D)", null, typeof(UIRoot));
+		root.layer = LayerMask.NameToLayer("UI");
+		GameObject cam = Make("Camera", root.transform, typeof(Camera), typeof(UICamera));
+		cam.camera.orthographic = true;
+		cam.camera.orthographicSize = 1f;
+		cam.camera.depth = 1;
+		return Make("Anchor", cam.transform).transform;
+	}
+
+	public static UILabel Label(Transform parent, string name, string text)
+	{
+		UILabel label = Make(name, parent).AddComponent<UILabel>();
+		label.text = text;
+		return label;
+	}
+
+	public static UISprite Sprite(Transform parent, string name, string spriteName)
+	{
+		UISprite sprite = Make(name, parent).AddComponent<UISprite>();
+		sprite.spriteName = spriteName;
+		return sprite;
+	}
+
+	/// <summary>An NGUI button: a collider, UIButton, its label, and the script that handles OnClick.</summary>
+	public static GameObject Button(Transform parent, string name, string text, params Type[] handlers)
+	{
+		GameObject go = Make(name, parent, typeof(BoxCollider), typeof(UIButton));
+		Sprite(go.transform, "Background", "button");
+		Label(go.transform, "Label", text);
+		foreach (Type t in handlers) go.AddComponent(t);
+		return go;
+	}
+
+	/// <summary>A panel that PanelFader fades under its own name.</summary>
+	public static GameObject FadedPanel(Transform parent, string name, bool beginHidden)
+	{
+		GameObject go = Make(name, parent, typeof(UIPanel));
+		go.AddComponent<PanelFader>().beginHidden = beginHidden;
+		return go;
+	}
+
+	// The intro: the two logos slide in and out (StingController), while WWWTester checks the
+	// connection; the no-connection panel leaves once it passes, and then the menu loads.
+	static void Intro()
+	{
+		Transform anchor = UIRootWithAnchor();
+		GameObject sting = Make("StingController", anchor);
+		StingController controller = sting.AddComponent<StingController>();
+		controller.levelName = "MenuExperiment";
+		controller.logoSyriTia = Make("Logo (SyriTia)", anchor);
+		Sprite(controller.logoSyriTia.transform, "Sprite (logo)", "logo_syritia");
+		controller.logoSyriTia.transform.localPosition = new Vector3(-2000f, 0f, 0f);
+		controller.logoMasterThief = Make("Logo (MasterThief)", anchor);
+		Sprite(controller.logoMasterThief.transform, "Sprite (logo)", "logo_masterthief");
+		controller.logoMasterThief.transform.localPosition = new Vector3(-2000f, 0f, 0f);
+		controller.menuGroup = Make("MenuGroup", anchor);
+		controller.menuGroup.transform.localPosition = new Vector3(-2000f, 0f, 0f);
+
+		Make("WWWTester", null, typeof(WWWTester));
+		GameObject panel = FadedPanel(anchor, "NoConnectionPanel", false);
+		panel.AddComponent<NoConnectionPanel>();
+		Label(panel.transform, "Label (NoConnection)", "No connection to the game server.");
+		Button(panel.transform, "Button (TryAgain)", "Try again", typeof(NoConnectionPanelTryAgainButton));
+	}
+}
