@@ -33,6 +33,9 @@ public class DevLevelThumbGenerator : MonoBehaviour {
 			
 			PlayerCharacter player = FindObjectOfType(typeof(PlayerCharacter)) as PlayerCharacter;
 			if (player != null) Destroy(player.gameObject);
+			// The follow camera would otherwise put the camera back behind the thief in this frame's LateUpdate.
+			PlayerCamera follow = Camera.main.GetComponent<PlayerCamera>();
+			if (follow != null) follow.target = null;
 			
 			UIRoot ui = FindObjectOfType(typeof(UIRoot)) as UIRoot;
 			if (ui != null) Destroy(ui.gameObject);

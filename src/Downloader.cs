@@ -38,7 +38,7 @@ public class Downloader : MonoBehaviour
                 state = DownloadState.Completed;
                 cached = true;
             }
-            else if (LoginManager.Instance.LoginAccessLevel == 0 && !LoginManager.Instance.IsLoggingIn)
+            else if (customForm == null && LoginManager.Instance.LoginAccessLevel == 0 && !LoginManager.Instance.IsLoggingIn)
             {
                 downloader = new WWW(url);    
 

@@ -186,7 +186,7 @@ public class LCPack {
 	[XmlElement("image")]
 	public string Image {get; set;}
 	
-	[XmlArray("PurchaseIds"),XmlArrayItem("Id")]
+	[XmlElement("purchaseid")]
 	public string PurchaseId {get; set;}
 	
 	/// <summary>

@@ -199,8 +199,6 @@ public class LevelEditorGUI : MonoBehaviour, IGMEventListener
 		
 	void Draw_Tiles() {
 		
-		GUIRectTracker.Instance.NewFrameStarted();
-		
 		GUIRectTracker.Instance.AddRect(tileScrollerArea);
 		DrawTileScroller();
 		

@@ -17,14 +17,14 @@ public class LevelPlayer_Promo : LevelPlayer {
                     string levelDataPath = PlayerPrefs.GetString("selected_level_data_path");
                     TextAsset ta = Resources.Load(levelDataPath) as TextAsset;
                     this.tiledLevel.BeginLoadFromString(ta.text);
-                    GameManager.Instance.FireEvent(new GMEvent("UIPanel_FadeIn", "LoadingPanel"));
+                    GameManager.Instance.FireEvent(new GMEvent("UIPanel_FadeIn", "Loading"));
                 }
                 else
                 {
                     // load from cache
                     string levelDataPath = PlayerPrefs.GetString("selected_level_data_path");
                     this.tiledLevel.BeginLoadFromFile(levelDataPath);
-                    GameManager.Instance.FireEvent(new GMEvent("UIPanel_FadeIn", "LoadingPanel"));
+                    GameManager.Instance.FireEvent(new GMEvent("UIPanel_FadeIn", "Loading"));
                 }
             }
             else {
@@ -47,7 +47,7 @@ public class LevelPlayer_Promo : LevelPlayer {
 
             GameManager.Instance.FireEventWithName("UIPanel_FadeOut", "LosePanel");
             GameManager.Instance.FireEventWithName("UIPanel_FadeOut", "WinPanel");
-            GameManager.Instance.FireEventWithName("UIPanel_FadeOut", "MOTDPanel");
+            GameManager.Instance.FireEventWithName("UIPanel_FadeOut", "MOTDDisplay");
         }
         else if (e.EventType == "RestartLevelDelayed") {
             RealTimeActionTimer.AttachActionTimerWithAction(this.gameObject, 1.0f, () => {

@@ -611,7 +611,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 			GUI.enabled = true;
 			
 			// Login status
-			if (LoginManager.Instance.IsLoggingIn) {
+			if (LoginManager.Instance.IsCreatingUser) {
 				GUI.Label(new Rect(125, 340, 150, 30), "Registering...", labelCentered);
 			} else if (LoginManager.Instance.Error != null) {
 				GUI.Label(new Rect(5, 340, 390, 30), LoginManager.Instance.Error, labelCentered);

@@ -6,5 +6,10 @@ public static partial class Prefabs
 {
 	public static void Register()
 	{
+		RegisterPlayPrefabs();
+		RegisterTiles();
+		RegisterEditor();
+		RegisterObstacles();
+		RegisterDoorTiles();
 	}
 }

@@ -10,6 +10,12 @@ public static partial class Scenes
 	{
 		Engine.RegisterScene("Intro", Intro);
 		Engine.RegisterScene("MenuExperiment", MenuExperiment);
+		Engine.RegisterScene("LevelPlayer_Promo", LevelPlayerPromo);
+		Engine.RegisterScene("MainMenu", MainMenuScene);
+		Engine.RegisterScene("LevelPlayer", LevelPlayerScene);
+		Engine.RegisterScene("LevelEditor", LevelEditorScene);
+		Engine.RegisterScene("DevLevelMenu", DevLevelMenu);
+		Engine.RegisterScene("DevPrototypes", DevPrototypes);
 	}
 
 	/// <summary>A new object under a parent (or at the root), with the given components.</summary>
@@ -68,29 +74,5 @@ public static partial class Scenes
 		GameObject go = Make(name, parent, typeof(UIPanel));
 		go.AddComponent<PanelFader>().beginHidden = beginHidden;
 		return go;
-	}
-
-	// The intro: the two logos slide in and out (StingController), while WWWTester checks the
-	// connection; the no-connection panel leaves once it passes, and then the menu loads.
-	static void Intro()
-	{
-		Transform anchor = UIRootWithAnchor();
-		GameObject sting = Make("StingController", anchor);
-		StingController controller = sting.AddComponent<StingController>();
-		controller.levelName = "MenuExperiment";
-		controller.logoSyriTia = Make("Logo (SyriTia)", anchor);
-		Sprite(controller.logoSyriTia.transform, "Sprite (logo)", "logo_syritia");
-		controller.logoSyriTia.transform.localPosition = new Vector3(-2000f, 0f, 0f);
-		controller.logoMasterThief = Make("Logo (MasterThief)", anchor);
-		Sprite(controller.logoMasterThief.transform, "Sprite (logo)", "logo_masterthief");
-		controller.logoMasterThief.transform.localPosition = new Vector3(-2000f, 0f, 0f);
-		controller.menuGroup = Make("MenuGroup", anchor);
-		controller.menuGroup.transform.localPosition = new Vector3(-2000f, 0f, 0f);
-
-		Make("WWWTester", null, typeof(WWWTester));
-		GameObject panel = FadedPanel(anchor, "NoConnectionPanel", false);
-		panel.AddComponent<NoConnectionPanel>();
-		Label(panel.transform, "Label (NoConnection)", "No connection to the game server.");
-		Button(panel.transform, "Button (TryAgain)", "Try again", typeof(NoConnectionPanelTryAgainButton));
 	}
 }

@@ -1,6 +1,7 @@
 // Part of the NGUI stand-in: UICamera, NGUI's event dispatcher. It keeps the selection (sending
 // OnSelect), sends messages with Notify, and with the keyboard sends OnKey for the arrow keys and
-// Tab and OnPress/OnClick for Return to the selected object. Taps and hovering are not raycast.
+// Tab and OnPress/OnClick for Return to the selected object. A touch that begins over a collider
+// of the camera's layers presses it (OnPress) until it ends; mouse taps and hovering are not raycast.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -70,7 +71,32 @@ public class UICamera : MonoBehaviour
 		currentCamera = camera;
 		lastTouchPosition = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
 		if (useKeyboard) ProcessKeys();
+		ProcessTouches();
 		current = null;
+	}
+
+	readonly Dictionary<int, GameObject> touchPressed = new Dictionary<int, GameObject>();
+
+	void ProcessTouches()
+	{
+		int mask = camera.cullingMask == -1 ? 1 << gameObject.layer : camera.cullingMask;
+		foreach (Touch t in Input.touches)
+		{
+			currentTouchID = t.fingerId;
+			GameObject pressed;
+			RaycastHit hit;
+			if (t.phase == TouchPhase.Began && Physics.Raycast(camera.ScreenPointToRay(t.position), out hit, camera.farClipPlane - camera.nearClipPlane, mask))
+			{
+				touchPressed[t.fingerId] = hit.collider.gameObject;
+				Notify(hit.collider.gameObject, "OnPress", true);
+			}
+			else if ((t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) && touchPressed.TryGetValue(t.fingerId, out pressed))
+			{
+				touchPressed.Remove(t.fingerId);
+				Notify(pressed, "OnPress", false);
+			}
+		}
+		currentTouchID = -1;
 	}
 
 	void ProcessKeys()

@@ -1,5 +1,6 @@
 // Part of the Unity engine stand-in: legacy Animation with named AnimationStates whose time
-// advances each frame (Animation.TickAll from the frame loop); no pose is sampled or drawn.
+// advances each frame (Animation.TickAll from the frame loop). Of a pose, only the Transform curves a
+// builder set with AnimationClip.SetCurve are sampled (local position and scale); nothing is drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,6 +27,71 @@ namespace UnityEngine
 		}
 
 		public float length { get { return clipLength; } }
+
+		internal readonly List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>> curves = new List<KeyValuePair<string, KeyValuePair<string, AnimationCurve>>>();
+
+		/// <summary>Animates a Transform property ("localPosition.x", "localScale.y", ...) of the object
+		/// at the path below the animated one ("" for itself); other types are not sampled.</summary>
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+		{
+			if (type == typeof(Transform)) curves.Add(new KeyValuePair<string, KeyValuePair<string, AnimationCurve>>(relativePath ?? "", new KeyValuePair<string, AnimationCurve>(propertyName, curve)));
+		}
+
+		// Puts the curves' values at that time on the transforms below the root.
+		internal void SamplePose(Transform root, float time)
+		{
+			foreach (KeyValuePair<string, KeyValuePair<string, AnimationCurve>> c in curves)
+			{
+				Transform t = c.Key.Length == 0 ? root : root.Find(c.Key);
+				string[] parts = c.Value.Key.Split('.');
+				if (t == null || parts.Length != 2 || parts[1].Length != 1 || "xyz".IndexOf(parts[1][0]) < 0) continue;
+				int axis = "xyz".IndexOf(parts[1][0]);
+				float value = c.Value.Value.Evaluate(time);
+				if (parts[0] == "localPosition" || parts[0] == "m_LocalPosition") { Vector3 v = t.localPosition; v[axis] = value; t.localPosition = v; }
+				else if (parts[0] == "localScale" || parts[0] == "m_LocalScale") { Vector3 v = t.localScale; v[axis] = value; t.localScale = v; }
+			}
+		}
+	}
+
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+
+		public Keyframe(float time, float value)
+		{
+			this.time = time;
+			this.value = value;
+		}
+	}
+
+	/// <summary>A curve through its keys, joined by straight lines and held flat before the first
+	/// and after the last (tangents are not kept).</summary>
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+
+		public int length { get { return keys.Length; } }
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		}
+
+		public float Evaluate(float time)
+		{
+			if (keys.Length == 0) return 0f;
+			if (time <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+				if (time <= keys[i].time)
+				{
+					float span = keys[i].time - keys[i - 1].time;
+					return span <= 0f ? keys[i].value : Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / span);
+				}
+			return keys[keys.Length - 1].value;
+		}
 	}
 
 	public sealed class AnimationState
@@ -270,8 +336,13 @@ namespace UnityEngine
 			if (s != null) s.time = 0f;
 		}
 
-		/// <summary>Samples the current pose: there is no pose to apply, so this does nothing.</summary>
-		public void Sample() { }
+		/// <summary>Samples the current pose: the Transform curves of the playing states.</summary>
+		public void Sample()
+		{
+			foreach (AnimationState s in states)
+				if (s.enabled && s.weight > 0f && s.clipValue.curves.Count > 0)
+					s.clipValue.SamplePose(transform, s.EffectiveWrapMode == WrapMode.Loop && s.length > 0f ? Mathf.Repeat(s.time, s.length) : s.time);
+		}
 
 		/// <summary>Advances the playing states of every active, enabled Animation in the scene by
 		/// Time.deltaTime times their speed. The frame loop calls it once a frame.</summary>
@@ -299,6 +370,7 @@ namespace UnityEngine
 			}
 			foreach (AnimationState s in states.ToArray())
 				if (s.enabled) s.Advance(dt);
+			Sample();
 		}
 
 		// A copy gets its own states, not the template's.

@@ -32,7 +32,12 @@ namespace UnityEngine
 
 		public static int levelCount { get { return new List<string>(Engine.SceneNames).Count; } }
 
-		public static string dataPath { get { return Engine.DataFolder; } }
+		/// <summary>The data folder; on iPhone the "Data" folder of an app bundle inside it, as on the
+		/// device, so that the app's "Documents" beside the bundle is the data folder's.</summary>
+		public static string dataPath
+		{
+			get { return Engine.Platform == RuntimePlatform.IPhonePlayer ? Engine.DataFolder + "/Game.app/Data" : Engine.DataFolder; }
+		}
 		public static string persistentDataPath { get { return Engine.DataFolder; } }
 		public static string temporaryCachePath { get { return Engine.DataFolder; } }
 		public static string streamingAssetsPath { get { return Engine.DataFolder; } }

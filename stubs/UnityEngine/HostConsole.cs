@@ -69,13 +69,15 @@ namespace UnityEngine
 						Frames(1);
 						break;
 					case "hold":
-						KeyCode held = ParseKey(parts[1]);
-						Input.Press(held);
+						// Several keys at once: "hold RightArrow+Space 1".
+						KeyCode[] held = Array.ConvertAll(parts[1].Split('+'), ParseKey);
+						foreach (KeyCode k in held) Input.Press(k);
 						Frames(Math.Max(1, (int)Math.Round(F(parts[2]) * 60f)));
-						Input.Release(held);
+						foreach (KeyCode k in held) Input.Release(k);
 						Frames(1);
 						break;
 					case "drag": Drag(new Vector2(F(parts[1]), F(parts[2])), new Vector2(F(parts[3]), F(parts[4]))); break;
+					case "touch": TouchAt(int.Parse(parts[1]), new Vector2(F(parts[2]), F(parts[3])), (TouchPhase)Enum.Parse(typeof(TouchPhase), parts[4], true)); break;
 					case "scroll":
 						Input.Scroll(F(parts[1]));
 						GUI.PendingEvents.Add(new Event(EventType.ScrollWheel) { mousePosition = GuiPoint(Input.mousePosition), delta = new Vector2(0, -F(parts[1]) * 10f) });
@@ -121,6 +123,30 @@ namespace UnityEngine
 			Release(point);
 		}
 
+		/// <summary>Sets one finger's touch (screen point, y up) for a frame; a finger that began or
+		/// moved then stays down, Stationary, until a touch with phase Ended or Canceled lifts it.</summary>
+		public static void TouchAt(int finger, Vector2 point, TouchPhase phase)
+		{
+			List<Touch> touches = Input.HostTouches;
+			int i = touches.FindIndex(t => t.fingerId == finger);
+			Touch touch = i >= 0 ? touches[i] : new Touch { fingerId = finger, position = point, tapCount = 1 };
+			touch.deltaPosition = point - touch.position;
+			touch.position = point;
+			touch.phase = phase;
+			touch.deltaTime = Engine.FrameTime;
+			if (i >= 0) touches[i] = touch;
+			else { touches.Add(touch); touches.Sort((x, y) => x.fingerId.CompareTo(y.fingerId)); }
+			Frames(1);
+			for (int j = touches.Count - 1; j >= 0; j--)
+			{
+				Touch t = touches[j];
+				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { touches.RemoveAt(j); continue; }
+				t.phase = TouchPhase.Stationary;
+				t.deltaPosition = Vector2.zero;
+				touches[j] = t;
+			}
+		}
+
 		static void Drag(Vector2 from, Vector2 to)
 		{
 			Press(from);
@@ -148,14 +174,26 @@ namespace UnityEngine
 				Tap(new Vector2(r.center.x, UnityEngine.Screen.height - r.center.y));
 				return;
 			}
+			// "owner/name" clicks the object of that name below an object named owner.
+			int slash = text.LastIndexOf('/');
 			foreach (GameObject go in Engine.SceneObjects())
 			{
-				if (go.name != text || !go.activeInHierarchy) continue;
+				if (go.name != text && (slash <= 0 || go.name != text.Substring(slash + 1) || !HasAncestor(go.transform, text.Substring(0, slash)))) continue;
+				if (!go.activeInHierarchy) continue;
+				Collider hit = go.collider;
+				if (hit != null && !hit.enabled) { Output.WriteLine("not enabled: " + text); return; }
 				go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 				Frames(1);
 				return;
 			}
 			Output.WriteLine("nothing to click: " + text);
+		}
+
+		static bool HasAncestor(Transform t, string name)
+		{
+			for (t = t.parent; t != null; t = t.parent)
+				if (t.name == name) return true;
+			return false;
 		}
 
 		static void Screen()

@@ -179,7 +179,8 @@ namespace UnityEngine
 			foreach (KeyValuePair<long, Contact> kv in now)
 				if (!touching.ContainsKey(kv.Key)) enters.Add(kv.Value);
 			touching = now;
-			foreach (Contact c in exits) Notify(c, "OnTriggerExit");
+			// A pair ended by destroying one of its colliders sends no OnTriggerExit, as in Unity.
+			foreach (Contact c in exits) if (!c.a.destroyed && !c.b.destroyed) Notify(c, "OnTriggerExit");
 			foreach (Contact c in enters) Notify(c, "OnTriggerEnter");
 		}
 

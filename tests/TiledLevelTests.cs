@@ -1,0 +1,63 @@
+// Issue 2: a TiledLevel round trip, through the game's own saving (SaveToXML(true), which writes
+// through LocalResourceManager into the data folder's levels/) and loading (BeginLoadFromFile).
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class TiledLevelTests : GameTest
+{
+	/// <summary>Each tile's type and turn, then where the treasure, start and end zones stand.</summary>
+	static string Describe(TiledLevel level)
+	{
+		string tiles = "";
+		for (int x = 0; x < level.LevelWidth; x++)
+			for (int y = 0; y < level.LevelDepth; y++)
+				tiles += x + "," + y + "=" + level.GetTile(x, y).tileType + "/" + level.GetTile(x, y).tileOrientation + " ";
+		return tiles + "| treasure " + Places<Treasure>() + "| start " + Places<StartZone>() + "| end " + Places<EndZone>();
+	}
+
+	static string Places<T>() where T : Component
+	{
+		return string.Join(" ", Object.FindObjectsOfType<T>().Select(c => Mathf.RoundToInt(c.transform.position.x) + "," + Mathf.RoundToInt(c.transform.position.z)).OrderBy(s => s));
+	}
+
+	[Fact]
+	public void LevelSavedToTheDataFolderLoadsBackWithTheSameObjectsOnTheSameTiles()
+	{
+		// The manager keeps the level folder of the data folder it was first made in.
+		typeof(LocalResourceManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		TiledLevel level = new GameObject("LevelRoot").AddComponent<TiledLevel>();
+		level.tilesetLocation = "tilesets/villainsLair";
+		Assert.True(StepUntil(() => level.LevelTileset != null && level.LevelTileset.State == TilesetDownloadState.DownloadComplete));
+		level.ResizeLevel(4, 3);
+		level.ReplaceAll();
+		level.SetTileType(0, 0, "wall_corner");
+		level.SetTileOrientation(0, 0, TileOrientation.East);
+		level.SetTileType(3, 2, "wall_end");
+		level.SetTileOrientation(3, 2, TileOrientation.South);
+		level.AddTreasure(1, 1);
+		level.AddTreasure(2, 2);
+		level.SetStartZone(1, 2);
+		level.AddEndZone(3, 0);
+		level.title = "RoundTrip";
+		Engine.Step();
+		string saved = Describe(level);
+		Assert.Contains("0,0=wall_corner/East 0,1=floor/North", saved);
+		Assert.EndsWith("| treasure 1,1 2,2| start 1,2| end 3,0", saved);
+
+		level.SaveToXML(true);
+		string file = System.IO.Path.Combine(DataFolder, "levels", "RoundTrip.level");
+		Assert.True(File.Exists(file));
+		Object.DestroyImmediate(level.gameObject);
+		foreach (Component zone in Object.FindObjectsOfType<StartZone>().Cast<Component>().Concat(Object.FindObjectsOfType<EndZone>()))
+			Object.DestroyImmediate(zone.gameObject);
+
+		TiledLevel loaded = new GameObject("LevelRoot").AddComponent<TiledLevel>();
+		loaded.BeginLoadFromFile(file);
+		Assert.True(StepUntil(() => loaded.LevelHash != null));
+		Assert.Equal("RoundTrip", loaded.title);
+		Assert.Equal(saved, Describe(loaded));
+	}
+}
