@@ -61,7 +61,6 @@ public abstract class GameTest : IDisposable
 			if (condition()) return true;
 			Engine.Step();
 			if (condition()) return true;
-			System.Threading.Thread.Sleep(i % 10 == 0 ? 1 : 0);
 		}
 		return condition();
 	}

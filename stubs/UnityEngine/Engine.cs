@@ -311,6 +311,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame of the game.</summary>
 		public static void Step()
 		{
+			if (!HostConsole.PaceToRealTime) WWW.WaitForRequests(10000);
 			Time.Advance();
 			if (BeforeFrame != null) BeforeFrame();
 			Input.BeginFrame();

@@ -14,7 +14,8 @@ namespace UnityEngine
 		/// <summary>Extra lines for the `screen` command (the UI library's widgets).</summary>
 		public static readonly List<Func<IEnumerable<string>>> ScreenReporters = new List<Func<IEnumerable<string>>>();
 
-		/// <summary>When false, frames run as fast as they can (tests).</summary>
+		/// <summary>When false, frames run as fast as they can (tests), and each waits for the
+		/// requests under way, as if the network answered at once.</summary>
 		public static bool PaceToRealTime = true;
 
 		public static TextWriter Output = System.Console.Out;

@@ -16,6 +16,14 @@ namespace UnityEngine
 	public sealed class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static int inFlight;
+
+		/// <summary>Waits until no request is under way (or the time is up): frames that do not run in
+		/// real time (tests) then see each answer as if the network were instant.</summary>
+		public static void WaitForRequests(int milliseconds)
+		{
+			for (int waited = 0; Volatile.Read(ref inFlight) > 0 && waited < milliseconds; waited++) Thread.Sleep(1);
+		}
 
 		readonly string requestUrl;
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
@@ -61,6 +69,7 @@ namespace UnityEngine
 						request.Content.Headers.Remove(h.Key);
 						request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 					}
+			Interlocked.Increment(ref inFlight);
 			Task.Run(() => Run(request));
 		}
 
@@ -131,6 +140,7 @@ namespace UnityEngine
 				sent = true;
 			}
 			done = true;
+			Interlocked.Decrement(ref inFlight);
 		}
 
 		public string url { get { return requestUrl; } }
