@@ -98,12 +98,7 @@ public static partial class Prefabs
 	/// <summary>The pressure plate: a flat trigger over its tile and the plate it tints.</summary>
 	static GameObject PressureSensor()
 	{
-		GameObject root = new GameObject("PressureSensor");
-		root.layer = LayerMask.NameToLayer("Ignore Raycast");
-		BoxCollider plate = root.AddComponent<BoxCollider>();
-		plate.isTrigger = true;
-		plate.size = new Vector3(0.9f, 0.2f, 0.9f);
-		plate.center = new Vector3(0f, 0.1f, 0f);
+		GameObject root = TriggerRoot("PressureSensor", new Vector3(0.9f, 0.2f, 0.9f), new Vector3(0f, 0.1f, 0f));
 		PressureSensor sensor = root.AddComponent<PressureSensor>();
 		sensor.renderedMesh = Scenes.Make("Plate", root.transform).AddComponent<LineRenderer>();
 		return root;

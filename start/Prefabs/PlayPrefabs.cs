@@ -42,11 +42,7 @@ public static partial class Prefabs
 	/// the visuals as children, which Treasure hides when it is picked up.</summary>
 	static GameObject Treasure()
 	{
-		GameObject root = new GameObject("Treasure");
-		root.layer = LayerMask.NameToLayer("Ignore Raycast");
-		BoxCollider trigger = root.AddComponent<BoxCollider>();
-		trigger.isTrigger = true;
-		trigger.size = new Vector3(0.5f, 1f, 0.5f);
+		GameObject root = TriggerRoot("Treasure", new Vector3(0.5f, 1f, 0.5f), Vector3.zero);
 		root.AddComponent<Treasure>();
 		GameObject model = Scenes.Make("Model", root.transform, typeof(MeshFilter), typeof(MeshRenderer));
 		model.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
@@ -64,11 +60,7 @@ public static partial class Prefabs
 	/// <summary>An exit: a trigger (on "Ignore Raycast") and a floor quad whose tint EndZone fades.</summary>
 	static GameObject EndZone()
 	{
-		GameObject root = new GameObject("EndZone");
-		root.layer = LayerMask.NameToLayer("Ignore Raycast");
-		BoxCollider trigger = root.AddComponent<BoxCollider>();
-		trigger.isTrigger = true;
-		trigger.size = new Vector3(0.8f, 1f, 0.8f);
+		GameObject root = TriggerRoot("EndZone", new Vector3(0.8f, 1f, 0.8f), Vector3.zero);
 		GameObject quad = Scenes.Make("Quad", root.transform, typeof(MeshFilter), typeof(MeshRenderer));
 		quad.transform.localPosition = new Vector3(0f, -0.49f, 0f);
 		EndZone zone = root.AddComponent<EndZone>();

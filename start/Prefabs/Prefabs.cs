@@ -12,4 +12,16 @@ public static partial class Prefabs
 		RegisterObstacles();
 		RegisterDoorTiles();
 	}
+
+	/// <summary>A root on "Ignore Raycast" (so that it blocks no ray) holding a box trigger.</summary>
+	static GameObject TriggerRoot(string name, Vector3 size, Vector3 center)
+	{
+		GameObject root = new GameObject(name);
+		root.layer = LayerMask.NameToLayer("Ignore Raycast");
+		BoxCollider trigger = root.AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.size = size;
+		trigger.center = center;
+		return root;
+	}
 }
