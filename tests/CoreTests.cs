@@ -1,4 +1,4 @@
-// Issue 2: the event relay every script talks through, and the maths of the patrol viewer.
+// The event relay every script talks through, and the maths of the patrol viewer.
 using System.Collections.Generic;
 using Xunit;
 

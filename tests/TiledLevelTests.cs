@@ -1,4 +1,4 @@
-// Issue 2: a TiledLevel round trip, through the game's own saving (SaveToXML(true), which writes
+// A TiledLevel round trip, through the game's own saving (SaveToXML(true), which writes
 // through LocalResourceManager into the data folder's levels/) and loading (BeginLoadFromFile).
 using System.IO;
 using System.Linq;

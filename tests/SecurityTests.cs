@@ -1,10 +1,10 @@
-// Issue 5: guards, sensors, doors and keys in play; losing and restarting (LevelPlayer_Promo), on
+// Guards, sensors, doors and keys in play; losing and restarting (LevelPlayer_Promo), on
 // the security levels of pack 0 (Levels/Pack0/nightwatch, laserhall, keyguard).
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Issue5Tests : GameTest
+public class SecurityTests : GameTest
 {
 	static LevelPlayer Player { get { return GameManager.Instance.ActiveLevelPlayer; } }
 	static float T { get { return Player.Timer.Time; } }

@@ -1,4 +1,4 @@
-// Issue 8: intro and connection check, Facebook, friends' times, screenshots, message of the day,
+// Intro and connection check, Facebook, friends' times, screenshots, message of the day,
 // level packs for sale, credits.
 using System;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ using System.Net.Http;
 using UnityEngine;
 using Xunit;
 
-public class Issue8Tests : GameTest
+public class SocialTests : GameTest
 {
 	class Recorder : IGMEventListener
 	{

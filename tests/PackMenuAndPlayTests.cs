@@ -1,10 +1,10 @@
-// Issue 4: the level packs menu ("MenuExperiment"), playing a level and winning ("LevelPlayer_Promo").
+// The level packs menu ("MenuExperiment"), playing a level and winning ("LevelPlayer_Promo").
 using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Issue4Tests : GameTest
+public class PackMenuAndPlayTests : GameTest
 {
 	static LevelPlayer Player { get { return GameManager.Instance.ActiveLevelPlayer; } }
 

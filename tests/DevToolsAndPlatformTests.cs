@@ -1,11 +1,11 @@
-// Issue 9: the development scenes, touch input and the platform-specific paths.
+// The development scenes, touch input and the platform-specific paths.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class Issue9Tests : GameTest
+public class DevToolsAndPlatformTests : GameTest
 {
 	class Recorder : IGMEventListener
 	{
@@ -26,7 +26,7 @@ public class Issue9Tests : GameTest
 		return log.ToString();
 	}
 
-	public Issue9Tests() { ReadLevelFolderAgain(); }
+	public DevToolsAndPlatformTests() { ReadLevelFolderAgain(); }
 
 	// The level folder is read once, at the first look: each test, and each new start, reads it anew.
 	static void ReadLevelFolderAgain()

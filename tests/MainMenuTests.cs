@@ -1,4 +1,4 @@
-// Issue 7: the older main menu ("MainMenu") and level player ("LevelPlayer"): splash, login,
+// The older main menu ("MainMenu") and level player ("LevelPlayer"): splash, login,
 // register, story and community levels, create and share, and the rules they rest on.
 using System;
 using System.IO;
@@ -9,9 +9,9 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-public class Issue7Tests : GameTest
+public class MainMenuTests : GameTest
 {
-	public Issue7Tests()
+	public MainMenuTests()
 	{
 		typeof(LocalResourceManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}

@@ -1,4 +1,4 @@
-// Issue 6: the level editor (scene "LevelEditor"), driven through the console as a user drives it.
+// The level editor (scene "LevelEditor"), driven through the console as a user drives it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -6,9 +6,9 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class Issue6Tests : GameTest
+public class LevelEditorTests : GameTest
 {
-	public Issue6Tests()
+	public LevelEditorTests()
 	{
 		// The level folder is read from the data folder once; each test has a folder of its own.
 		typeof(LocalResourceManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
