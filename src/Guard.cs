@@ -151,7 +151,7 @@ public class Guard : Security, ISelectEditable, IPatrolable
 	// Called by unity
 	void Update()
 	{
-		if (PlayMode || isSelected)
+		if (PlayMode || isSelected || (patrol != null && patrol.GameTimer != null))
 		{
 			if (patrol != null)
 			{

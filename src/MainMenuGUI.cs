@@ -647,11 +647,13 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 			GUI.enabled = editableLevelSelectedLocal;
 			if (GUI.Button(new Rect(5, 50, 195, 30), "Online Levels")) {
 				editableLevelSelectedLocal = false;
+				editableLevelIDSelected = -1;
 			}
 			
 			GUI.enabled = !editableLevelSelectedLocal;
 			if (GUI.Button(new Rect(200, 50, 195, 30), "Local Levels")) {
 				editableLevelSelectedLocal = true;
+				editableLevelIDSelected = -1;
 			}
 			
 			GUI.enabled = true;
@@ -790,6 +792,8 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 				
 				TransitionToLevel("LevelPlayer");
 			}
+			
+			GUI.enabled = true;
 		
 		MenuWindow_End();
 	}

@@ -250,8 +250,15 @@ public class LevelEditorTests : GameTest
 		Assert.Equal(13f, guard.patrol.GameTimer.Time, 1);
 		Assert.NotNull(Control("||"));
 
+		// Each guard stands where its patrol puts it at the viewer's time, until the view is left.
+		Transform actor = guard.transform.Find("GuardActor");
+		Vector3 walked = guard.patrol.PositionByTime(guard.patrol.GameTimer.Time);
+		Assert.True(walked.x > 2.5f, "walking at " + walked);
+		Assert.True(Vector3.Distance(walked + new Vector3(0f, 0.05f, 0f), actor.position) < 0.05f, "guard at " + actor.position);
 		Clicks("Back");
 		Assert.Null(guard.patrol.GameTimer);
+		Console("wait 0.5");
+		Assert.True(Vector3.Distance(walked, actor.position) < 0.1f, "guard at " + actor.position);
 		Assert.NotNull(Control("Patrol View"));
 		Assert.Empty(Engine.Exceptions);
 	}

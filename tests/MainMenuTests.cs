@@ -209,8 +209,11 @@ public class MainMenuTests : GameTest
 		Console("click Create and Share");
 		Until("Mine");
 		Assert.False(Shows("Theirs"));
+		// A pick in one list is not kept for the other.
+		Console("click Mine");
 		Console("click Local Levels");
 		Until("Vault");
+		Assert.False(GUI.Controls.FindLast(c => c.Text == "Load").Enabled);
 		Console("click Online Levels");
 		Console("click Mine");
 		Console("click Load");

@@ -77,6 +77,22 @@ public class SecurityTests : GameTest
 	}
 
 	[Fact]
+	public void GuardOnAnEastWestRoundTurnsOnTheSpot()
+	{
+		// Key Guard: stands at (8,4) facing east from 8 s to 15 s, then turns round and walks west.
+		Play("keyguard");
+		Transform actor = Find<Guard>().transform.Find("GuardActor");
+		float tilt = 0f;
+		Assert.True(StepUntil(() =>
+		{
+			tilt = Mathf.Max(tilt, Mathf.Abs(actor.forward.y));
+			return T >= 16f;
+		}, 20f));
+		Assert.True(tilt < 0.01f, "tipped over: forward.y reached " + tilt);
+		Assert.Equal(-1f, actor.forward.x, 2);
+	}
+
+	[Fact]
 	public void CaughtThiefSeesTheLosePanelAndTheLevelStartsAgain()
 	{
 		Play("nightwatch");

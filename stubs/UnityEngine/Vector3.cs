@@ -91,7 +91,7 @@ namespace UnityEngine
         static Vector3 AnyOrthogonal(Vector3 n)
         {
             Vector3 axis = Cross(n, right);
-            if (axis.sqrMagnitude < 1e-6f) axis = Cross(n, up);
+            if (axis.sqrMagnitude < 1e-6f) return up; // along the x axis: turn about the vertical, as any horizontal n does
             return Normalize(axis);
         }
 
