@@ -228,6 +228,27 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void WidgetInPlayOpensOnPauseAndWinAndSignsInThereForFriendsTimes()
+	{
+		StartServer();
+		PlayFromMenu();
+		Transform widget = Find<MenuFacebookWidget>().transform;
+		Assert.True(StepUntil(() => widget.localPosition.x == -440f, 1f));
+		Console("click Button (Pause)");
+		Assert.True(StepUntil(() => widget.localPosition.x == 0f, 2f));
+		Console("click Button (Resume)");
+		Assert.True(StepUntil(() => widget.localPosition.x == -440f, 2f));
+
+		SendTime("100002", Player.TiledLevel.LevelHash, "1.5");
+		Win();
+		Assert.True(StepUntil(() => widget.localPosition.x == 0f, 2f));
+		Console("click MenuFacebookLoginButton");
+		Console("click MenuFacebookPolicyAgree");
+		HighScoreDisplay display = Find<HighScoreDisplay>();
+		Assert.True(StepUntil(() => Texts(display.nameLabels).Take(2).SequenceEqual(new[] { "Kit Calloway", "Robin Marsh" })));
+	}
+
+	[Fact]
 	public void MessageOfTheDayShowsOnTheWinPanelWithItsLink()
 	{
 		StartServer();

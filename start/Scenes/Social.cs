@@ -8,22 +8,7 @@ public static partial class Scenes
 	/// <summary>Facebook widget, pack purchase and credits parts of "MenuExperiment".</summary>
 	static void MenuSocial(Transform anchor)
 	{
-		// The Facebook widget: its frame, the player's name, the login button and the privacy prompt.
-		GameObject widgetObject = Make("MenuFacebookWidget", anchor);
-		widgetObject.transform.localPosition = new Vector3(0f, 320f, 0f);
-		MenuFacebookWidget widget = widgetObject.AddComponent<MenuFacebookWidget>();
-		widget.box = Sprite(widgetObject.transform, "Sprite (Frame)", widget.loggedOutSpriteName);
-		widget.nameLabel = Label(widgetObject.transform, "Label (Name)", "[Not logged in]");
-		GameObject login = Button(widgetObject.transform, "MenuFacebookLoginButton", "Log in", typeof(MenuFacebookLoginButton));
-		widget.buttonLabel = login.transform.Find("Label").GetComponent<UILabel>();
-		widget.privacyGroup = Make("PrivacyGroup", anchor);
-		widget.privacyGroup.transform.localPosition = new Vector3(-440f, 220f, 0f);
-		widget.privacyPromptText = Label(widget.privacyGroup.transform, "Label (Privacy)",
-			"By logging in to Facebook though Master Thief you are agreeing to the privacy policy.");
-		Button(widget.privacyGroup.transform, "MenuFacebookViewPolicy", "View policy", typeof(MenuFacebookViewPolicy));
-		Button(widget.privacyGroup.transform, "MenuFacebookPolicyAgree", "Agree", typeof(MenuFacebookPolicyAgree));
-		Button(widgetObject.transform, "FBLoginButton", "Quick log in", typeof(FBLoginButtonPressEvent)).transform.localPosition = new Vector3(150f, 0f, 0f);
-		Button(widgetObject.transform, "FBLogoutButton", "Quick log out", typeof(FBLogoutButtonPressEvent)).transform.localPosition = new Vector3(300f, 0f, 0f);
+		FacebookWidget(anchor);
 
 		// "Restore purchases" beside the level carousel, credits from the top box.
 		LevelBoxGroup group = UnityEngine.Object.FindObjectOfType(typeof(LevelBoxGroup)) as LevelBoxGroup;
@@ -46,6 +31,9 @@ public static partial class Scenes
 	{
 		Transform play = SocialFind(anchor, "PlayPanel") ?? anchor;
 		Transform win = SocialFind(anchor, "WinPanel") ?? anchor;
+
+		// The Facebook widget, closed while playing: pausing or winning opens it.
+		FacebookWidget(anchor).mainWidgetOpen = false;
 
 		// Screenshots while playing: the button, and the widget that shows the last one taken.
 		Make("ScreenshotManager", null, typeof(ScreenshotManager));
@@ -101,6 +89,27 @@ public static partial class Scenes
 		GameObject link = Button(motd.transform, "MOTDLinkButton", "More", typeof(MOTDLinkButtonPressEvent));
 		display.linkButton = link.GetComponent<UIButton>();
 		display.linkButtonScript = link.GetComponent<MOTDLinkButtonPressEvent>();
+	}
+
+	/// <summary>The Facebook widget: its frame, the player's name, the login button and the privacy prompt.</summary>
+	static MenuFacebookWidget FacebookWidget(Transform anchor)
+	{
+		GameObject widgetObject = Make("MenuFacebookWidget", anchor);
+		widgetObject.transform.localPosition = new Vector3(0f, 320f, 0f);
+		MenuFacebookWidget widget = widgetObject.AddComponent<MenuFacebookWidget>();
+		widget.box = Sprite(widgetObject.transform, "Sprite (Frame)", widget.loggedOutSpriteName);
+		widget.nameLabel = Label(widgetObject.transform, "Label (Name)", "[Not logged in]");
+		GameObject login = Button(widgetObject.transform, "MenuFacebookLoginButton", "Log in", typeof(MenuFacebookLoginButton));
+		widget.buttonLabel = login.transform.Find("Label").GetComponent<UILabel>();
+		widget.privacyGroup = Make("PrivacyGroup", anchor);
+		widget.privacyGroup.transform.localPosition = new Vector3(-440f, 220f, 0f);
+		widget.privacyPromptText = Label(widget.privacyGroup.transform, "Label (Privacy)",
+			"By logging in to Facebook though Master Thief you are agreeing to the privacy policy.");
+		Button(widget.privacyGroup.transform, "MenuFacebookViewPolicy", "View policy", typeof(MenuFacebookViewPolicy));
+		Button(widget.privacyGroup.transform, "MenuFacebookPolicyAgree", "Agree", typeof(MenuFacebookPolicyAgree));
+		Button(widgetObject.transform, "FBLoginButton", "Quick log in", typeof(FBLoginButtonPressEvent)).transform.localPosition = new Vector3(150f, 0f, 0f);
+		Button(widgetObject.transform, "FBLogoutButton", "Quick log out", typeof(FBLogoutButtonPressEvent)).transform.localPosition = new Vector3(300f, 0f, 0f);
+		return widget;
 	}
 
 	/// <summary>A button whose ButtonPressEvent fires the given event.</summary>
