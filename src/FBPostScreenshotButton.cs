@@ -6,6 +6,16 @@ public class FBPostScreenshotButton : MonoBehaviour, IGMEventListener
     string message;
     bool waitingForPermissions = false;
     
+    void Awake()
+    {
+        GameManager.Instance.RegisterIGMEventListener(this);
+    }
+
+    void OnDestroy()
+    {
+        GameManager.DeregisterIGMEventListener(this);
+    }
+
     public void OnEnable()
     {
         if (!GameManager.Instance.ActiveLevelPlayer.HasPostedLevelTimeToFacebook)
@@ -66,10 +76,10 @@ public class FBPostScreenshotButton : MonoBehaviour, IGMEventListener
         {
             SetButtonEnabled(false);
         }
-        else if (e.EventType == "FacebookPublishPermissionsGranted")
+        else if (e.EventType == "FacebookPublishPermissionsGranted" && waitingForPermissions)
         {
+            waitingForPermissions = false;
             OnClick();
-            SetButtonEnabled(true);
         }
         else if (e.EventType == "FacebookPublishPermissionsRevoked")
         {

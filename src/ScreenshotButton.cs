@@ -100,7 +100,7 @@ public class ScreenshotButton : MonoBehaviour, IGMEventListener {
 			button.isEnabled = false;
 			sprite.alpha = 0.25f;
 		}
-		else if ( e.EventType == "FacebookPublishPermissionsGranted" ) {
+		else if ( e.EventType == "FacebookPublishPermissionsGranted" && waitingForPermissions ) {
 			// Repeats the click now that permission is held, starting the capture that the first
 			// click could not.
 			OnClick();

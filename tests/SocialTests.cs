@@ -207,6 +207,7 @@ public class SocialTests : GameTest
 		Assert.Contains("caption: Robin Marsh is playing Lobby in Master Thief.", File.ReadAllText(post("1.txt")));
 		Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(post("1.jpg")).Take(2));
 		Assert.NotNull(Find<ScreenieWidget>().screenieTex.mainTexture);
+		Assert.Single(Directory.GetFiles(posts, "*.jpg"));	// the hidden Share button did not post too
 
 		Recorder recorder = new Recorder();
 		GameManager.Instance.RegisterIGMEventListener(recorder);
@@ -246,6 +247,24 @@ public class SocialTests : GameTest
 		Console("click MenuFacebookPolicyAgree");
 		HighScoreDisplay display = Find<HighScoreDisplay>();
 		Assert.True(StepUntil(() => Texts(display.nameLabels).Take(2).SequenceEqual(new[] { "Kit Calloway", "Robin Marsh" })));
+	}
+
+	[Fact]
+	public void ShareAsksForPermissionThenPostsOnceAndReadsShared()
+	{
+		OpenMenu();
+		SignIn();
+		PlayFromMenu();
+		Win();
+		Console("click FBPostScreenshotButton");
+		string posts = System.IO.Path.Combine(DataFolder, "facebook", "posts");
+		Assert.True(StepUntil(() => File.Exists(System.IO.Path.Combine(posts, "1.jpg"))));
+		Engine.RunFor(1f);
+		Assert.Single(Directory.GetFiles(posts, "*.jpg"));
+		Assert.Contains("has won Lobby", File.ReadAllText(System.IO.Path.Combine(posts, "1.txt")));
+		GameObject share = GameObject.Find("FBPostScreenshotButton");
+		Assert.Equal("Shared", share.GetComponentInChildren<UILabel>().text);
+		Assert.False(share.GetComponent<UIButton>().isEnabled);
 	}
 
 	[Fact]
