@@ -207,6 +207,7 @@ public class SocialTests : GameTest
 		Assert.Contains("caption: Robin Marsh is playing Lobby in Master Thief.", File.ReadAllText(post("1.txt")));
 		Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(post("1.jpg")).Take(2));
 		Assert.NotNull(Find<ScreenieWidget>().screenieTex.mainTexture);
+		Assert.Single(Directory.GetFiles(posts, "*.jpg"));	// the hidden Share button did not post too
 
 		Recorder recorder = new Recorder();
 		GameManager.Instance.RegisterIGMEventListener(recorder);
@@ -225,6 +226,45 @@ public class SocialTests : GameTest
 		Console("click FBPostTestMessageButton");
 		Assert.True(StepUntil(() => File.Exists(post("2.txt"))));
 		Assert.Contains("message: More testing for Master Thieves...", File.ReadAllText(post("2.txt")));
+	}
+
+	[Fact]
+	public void WidgetInPlayOpensOnPauseAndWinAndSignsInThereForFriendsTimes()
+	{
+		StartServer();
+		PlayFromMenu();
+		Transform widget = Find<MenuFacebookWidget>().transform;
+		Assert.True(StepUntil(() => widget.localPosition.x == -440f, 1f));
+		Console("click Button (Pause)");
+		Assert.True(StepUntil(() => widget.localPosition.x == 0f, 2f));
+		Console("click Button (Resume)");
+		Assert.True(StepUntil(() => widget.localPosition.x == -440f, 2f));
+
+		SendTime("100002", Player.TiledLevel.LevelHash, "1.5");
+		Win();
+		Assert.True(StepUntil(() => widget.localPosition.x == 0f, 2f));
+		Console("click MenuFacebookLoginButton");
+		Console("click MenuFacebookPolicyAgree");
+		HighScoreDisplay display = Find<HighScoreDisplay>();
+		Assert.True(StepUntil(() => Texts(display.nameLabels).Take(2).SequenceEqual(new[] { "Kit Calloway", "Robin Marsh" })));
+	}
+
+	[Fact]
+	public void ShareAsksForPermissionThenPostsOnceAndReadsShared()
+	{
+		OpenMenu();
+		SignIn();
+		PlayFromMenu();
+		Win();
+		Console("click FBPostScreenshotButton");
+		string posts = System.IO.Path.Combine(DataFolder, "facebook", "posts");
+		Assert.True(StepUntil(() => File.Exists(System.IO.Path.Combine(posts, "1.jpg"))));
+		Engine.RunFor(1f);
+		Assert.Single(Directory.GetFiles(posts, "*.jpg"));
+		Assert.Contains("has won Lobby", File.ReadAllText(System.IO.Path.Combine(posts, "1.txt")));
+		GameObject share = GameObject.Find("FBPostScreenshotButton");
+		Assert.Equal("Shared", share.GetComponentInChildren<UILabel>().text);
+		Assert.False(share.GetComponent<UIButton>().isEnabled);
 	}
 
 	[Fact]
