@@ -1,6 +1,6 @@
 // The prefabs of playing a level: the thief (LevelPlayer), the treasure and the start and end zones
 // (TiledLevel); and the cards of the level packs menu that LevelBoxGroup copies (a level card and a
-// pack-for-sale card), wired as the scene "MenuExperiment" hands them to it.
+// pack-for-sale card, each dragging the carousel), wired as the scene "MenuExperiment" hands them to it.
 using UnityEngine;
 
 public static partial class Prefabs
@@ -73,7 +73,7 @@ public static partial class Prefabs
 	/// description, best time), the friends' times group and the play button.</summary>
 	static GameObject LevelBoxCard()
 	{
-		GameObject root = new GameObject("LevelBox");
+		GameObject root = DraggedCard("LevelBox");
 		LevelBox box = root.AddComponent<LevelBox>();
 		GameObject content = Scenes.Make("Content", root.transform);
 		box.contentGroupObject = content;
@@ -116,12 +116,25 @@ public static partial class Prefabs
 	/// <summary>The card of a pack not owned: name, description, image and the buy button.</summary>
 	static GameObject LevelPackPurchaseCard()
 	{
-		GameObject root = new GameObject("LevelPackPurchaseBox");
+		GameObject root = DraggedCard("LevelPackPurchaseBox");
 		LevelPackPurchaseBox box = root.AddComponent<LevelPackPurchaseBox>();
 		box.nameLabel = Placed(Scenes.Label(root.transform, "Label (Name)", ""), 120f);
 		box.imageTexture = Placed(Scenes.Make("Texture (Image)", root.transform).AddComponent<UITexture>(), 40f);
 		box.descriptionLabel = Placed(Scenes.Label(root.transform, "Label (Description)", ""), -60f);
 		Scenes.Button(root.transform, "Button (Buy)", "Buy", typeof(LevelPackBuyButton)).transform.localPosition = new Vector3(0f, -150f, 0f);
+		return root;
+	}
+
+	/// <summary>A card's root on the UI layer, with a collider behind its buttons (a cell wide) that
+	/// hands a drag starting on it to the carousel's draggable panel.</summary>
+	static GameObject DraggedCard(string name)
+	{
+		GameObject root = new GameObject(name);
+		root.layer = LayerMask.NameToLayer("UI");
+		BoxCollider box = root.AddComponent<BoxCollider>();
+		box.center = new Vector3(0f, 0f, 1f);
+		box.size = new Vector3(400f, 400f, 0f);
+		root.AddComponent<UIDragPanelContents>();
 		return root;
 	}
 

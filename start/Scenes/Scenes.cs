@@ -41,6 +41,8 @@ public static partial class Scenes
 		cam.camera.orthographic = true;
 		cam.camera.orthographicSize = 1f;
 		cam.camera.depth = 1;
+		cam.camera.nearClipPlane = -10f;
+		cam.camera.farClipPlane = 10f;
 		return Make("Anchor", cam.transform).transform;
 	}
 
@@ -58,10 +60,11 @@ public static partial class Scenes
 		return sprite;
 	}
 
-	/// <summary>An NGUI button: a collider, UIButton, its label, and the script that handles OnClick.</summary>
+	/// <summary>An NGUI button: a collider (200 by 50), UIButton, its label, and the script that handles OnClick.</summary>
 	public static GameObject Button(Transform parent, string name, string text, params Type[] handlers)
 	{
 		GameObject go = Make(name, parent, typeof(BoxCollider), typeof(UIButton));
+		((BoxCollider)go.collider).size = new Vector3(200f, 50f, 1f);
 		Sprite(go.transform, "Background", "button");
 		Label(go.transform, "Label", text);
 		foreach (Type t in handlers) go.AddComponent(t);

@@ -1,5 +1,5 @@
-// Part of the NGUI stand-in: layout and panels (UIRoot, UIPanel, UIGrid, UIDraggablePanel,
-// UICenterOnChild with the project's customOnRecenterBeginning, NGUITools helpers).
+// Part of the NGUI stand-in: layout and panels (UIRoot, UIPanel, UIGrid, UIDraggablePanel with
+// UIDragPanelContents, UICenterOnChild with the project's customOnRecenterBeginning, NGUITools helpers).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -116,15 +116,19 @@ public class UIGrid : MonoBehaviour
 	}
 }
 
-/// <summary>A panel whose contents move by dragging; here moved by calls (no drag input is simulated).</summary>
+/// <summary>A panel whose contents move by dragging (the drag reaches it through UIDragPanelContents);
+/// it moves along its scale axes by the drag, without momentum, and tells onDragFinished on release.</summary>
 [RequireComponent(typeof(UIPanel))]
 public class UIDraggablePanel : IgnoreTimeScale
 {
+	public delegate void OnDragFinished();
+
 	/// <summary>Which axes the contents may move along.</summary>
 	public Vector3 scale = Vector3.one;
 	public float momentumAmount = 35f;
 
 	[NonSerialized] public Vector3 currentMomentum = Vector3.zero;
+	[NonSerialized] public OnDragFinished onDragFinished;
 
 	UIPanel mPanel;
 
@@ -139,6 +143,28 @@ public class UIDraggablePanel : IgnoreTimeScale
 
 	void Awake() { mPanel = GetComponent<UIPanel>(); }
 
+	/// <summary>A press stops the spring that centres the panel; the release tells onDragFinished.</summary>
+	public void Press(bool pressed)
+	{
+		if (!enabled || !gameObject.activeInHierarchy) return;
+		if (pressed)
+		{
+			SpringPanel sp = GetComponent<SpringPanel>();
+			if (sp != null) sp.enabled = false;
+		}
+		else if (onDragFinished != null) onDragFinished();
+	}
+
+	/// <summary>Moves the contents by a screen drag (pixels) of the current event's camera.</summary>
+	public void Drag(Vector2 delta)
+	{
+		if (!enabled || !gameObject.activeInHierarchy || UICamera.currentCamera == null) return;
+		Camera cam = UICamera.currentCamera;
+		Vector3 offset = cam.ScreenToWorldPoint(delta) - cam.ScreenToWorldPoint(Vector3.zero);
+		offset = transform.InverseTransformPoint(offset) - transform.InverseTransformPoint(Vector3.zero);
+		MoveRelative(Vector3.Scale(offset, scale));
+	}
+
 	/// <summary>Moves the contents by the given local offset; the clip range moves the other way.</summary>
 	public void MoveRelative(Vector3 relative)
 	{
@@ -148,6 +174,23 @@ public class UIDraggablePanel : IgnoreTimeScale
 		cr.x -= relative.x;
 		cr.y -= relative.y;
 		panel.clipRange = cr;
+	}
+}
+
+/// <summary>Hands presses and drags on the object (a card with a collider) to the draggable panel above it.</summary>
+public class UIDragPanelContents : MonoBehaviour
+{
+	public UIDraggablePanel draggablePanel;
+
+	void OnPress(bool pressed)
+	{
+		if (draggablePanel == null) draggablePanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
+		if (enabled && draggablePanel != null) draggablePanel.Press(pressed);
+	}
+
+	void OnDrag(Vector2 delta)
+	{
+		if (enabled && draggablePanel != null) draggablePanel.Drag(delta);
 	}
 }
 
@@ -168,6 +211,8 @@ public class UICenterOnChild : MonoBehaviour
 
 	void OnEnable() { Recenter(); }
 
+	void OnDragFinished() { if (enabled) Recenter(); }
+
 	/// <summary>Finds the active child nearest the panel's centre (less the momentum) and springs the panel onto it.</summary>
 	public void Recenter()
 	{
@@ -181,6 +226,7 @@ public class UICenterOnChild : MonoBehaviour
 				return;
 			}
 		}
+		mDrag.onDragFinished = OnDragFinished;
 		UIPanel panel = mDrag.panel;
 		if (panel == null) return;
 

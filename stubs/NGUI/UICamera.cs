@@ -1,7 +1,10 @@
 // Part of the NGUI stand-in: UICamera, NGUI's event dispatcher. It keeps the selection (sending
 // OnSelect), sends messages with Notify, and with the keyboard sends OnKey for the arrow keys and
-// Tab and OnPress/OnClick for Return to the selected object. A touch that begins over a collider
-// of the camera's layers presses it (OnPress) until it ends; mouse taps and hovering are not raycast.
+// Tab and OnPress/OnClick for Return to the selected object. A left mouse press (off phones, where
+// the mouse comes as a touch) or a touch that begins over a collider of the camera's layers presses
+// it (OnPress) and sends it OnDrag (the move since last frame) while held; the release sends
+// OnPress(false), and OnClick when over the same object and not dragged past NGUI's threshold.
+// Hovering is not raycast.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,6 +26,8 @@ public class UICamera : MonoBehaviour
 	public static GameObject genericEventHandler;
 
 	public bool useKeyboard = true;
+	public float mouseDragThreshold = 4f;
+	public float touchDragThreshold = 40f;
 
 	GameObject mPressed;
 
@@ -75,28 +80,58 @@ public class UICamera : MonoBehaviour
 		current = null;
 	}
 
-	readonly Dictionary<int, GameObject> touchPressed = new Dictionary<int, GameObject>();
+	class Pointer
+	{
+		public GameObject pressed;
+		public Vector2 pos;
+		public Vector2 totalDelta;
+	}
+
+	readonly Dictionary<int, Pointer> pointers = new Dictionary<int, Pointer>();
 
 	void ProcessTouches()
 	{
-		int mask = camera.cullingMask == -1 ? 1 << gameObject.layer : camera.cullingMask;
-		foreach (Touch t in Input.touches)
+		bool phone = Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android;
+		if (!phone)
 		{
-			currentTouchID = t.fingerId;
-			GameObject pressed;
-			RaycastHit hit;
-			if (t.phase == TouchPhase.Began && Physics.Raycast(camera.ScreenPointToRay(t.position), out hit, camera.farClipPlane - camera.nearClipPlane, mask))
-			{
-				touchPressed[t.fingerId] = hit.collider.gameObject;
-				Notify(hit.collider.gameObject, "OnPress", true);
-			}
-			else if ((t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) && touchPressed.TryGetValue(t.fingerId, out pressed))
-			{
-				touchPressed.Remove(t.fingerId);
-				Notify(pressed, "OnPress", false);
-			}
+			Vector2 mouse = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+			ProcessPointer(-1, mouse, Input.GetMouseButtonDown(0), Input.GetMouseButtonUp(0), mouseDragThreshold);
 		}
+		foreach (Touch t in Input.touches)
+			ProcessPointer(t.fingerId, t.position, t.phase == TouchPhase.Began, t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled, touchDragThreshold);
 		currentTouchID = -1;
+	}
+
+	GameObject Raycast(Vector2 pos)
+	{
+		int mask = camera.cullingMask == -1 ? 1 << gameObject.layer : camera.cullingMask;
+		RaycastHit hit;
+		return Physics.Raycast(camera.ScreenPointToRay(pos), out hit, camera.farClipPlane - camera.nearClipPlane, mask) ? hit.collider.gameObject : null;
+	}
+
+	void ProcessPointer(int id, Vector2 pos, bool began, bool ended, float dragThreshold)
+	{
+		currentTouchID = id;
+		lastTouchPosition = pos;
+		Pointer p;
+		if (began)
+		{
+			p = pointers[id] = new Pointer { pressed = Raycast(pos), pos = pos };
+			if (p.pressed != null) Notify(p.pressed, "OnPress", true);
+		}
+		if (!pointers.TryGetValue(id, out p)) return;
+		Vector2 delta = pos - p.pos;
+		p.pos = pos;
+		if (p.pressed != null && delta.sqrMagnitude > 0f)
+		{
+			p.totalDelta += delta;
+			Notify(p.pressed, "OnDrag", delta);
+		}
+		if (!ended) return;
+		pointers.Remove(id);
+		if (p.pressed == null) return;
+		Notify(p.pressed, "OnPress", false);
+		if (p.totalDelta.magnitude <= dragThreshold && Raycast(pos) == p.pressed) Notify(p.pressed, "OnClick", null);
 	}
 
 	void ProcessKeys()
