@@ -67,6 +67,29 @@ public class PackMenuAndPlayTests : GameTest
 	}
 
 	[Fact]
+	public void DraggingTheCarouselCentresTheCardsAndTheirPlayButtonTakesATap()
+	{
+		PlayerPrefs.SetInt("pack_level_completed_0", 0);
+		Load("MenuExperiment");
+		Engine.RunFor(1f);
+		Console("click Button (Levels)");
+		Engine.RunFor(2f);
+		LevelBoxGroup group = GameObject.Find("LevelBoxGroup").GetComponent<LevelBoxGroup>();
+		Console("drag 900 384 0 384");
+		Engine.RunFor(2f);
+		Assert.Same(Card("P0L2"), group.CenteredLevelBox);
+		Console("drag 300 384 800 384");
+		Engine.RunFor(2f);
+		Assert.Same(Card("P0L1"), group.CenteredLevelBox);
+		Console("drag 500 384 650 384");
+		Engine.RunFor(2f);
+		Assert.Same(Card("P0L1"), group.CenteredLevelBox);
+		Console("tap 512 234");
+		Assert.True(StepUntil(() => Engine.LoadedScene == "LevelPlayer_Promo", 3f));
+		Assert.Equal(Collection.Packs[0].Levels[1].DataPath, PlayerPrefs.GetString("selected_level_data_path"));
+	}
+
+	[Fact]
 	public void PlayButtonLoadsTheLevelBehindTheLoadingPanelAndBar()
 	{
 		Load("MenuExperiment");
