@@ -222,20 +222,16 @@ public class DevToolsAndPlatformTests : GameTest
 	public void ScreenScriptsAdaptToASmallScreenAndTheMoversMoveAsWritten()
 	{
 		Application.targetFrameRate = -1;
-		Screen.dpi = 326f;
-		try
-		{
-			Load("DevPrototypes");
-			Engine.Step();
-		}
-		finally { Screen.dpi = 96f; }
+		Environment.SetEnvironmentVariable("GAME_SCREEN", "480x320@163");
+		Load("DevPrototypes");
+		Engine.Step();
 		Camera cam = Camera.main;
 		Assert.Equal(45f, cam.fieldOfView, 3);
 		Assert.Null(cam.GetComponent<SmallScreenZoom>());
-		Assert.Equal(600, ((UIRoot)UnityEngine.Object.FindObjectOfType(typeof(UIRoot))).manualHeight);
-		Assert.Equal(new Vector3(780f, 588f, 0.75f), GameObject.Find("Sprite (Background)").transform.localScale);
-		Assert.Equal(new Vector3(1024f, 768f, 1f), GameObject.Find("MMScaler").transform.localScale);
-		Assert.Equal(1f / 768f, GameObject.Find("Inverter").transform.localScale.y, 6);
+		Assert.Equal(2f / 576f, GameObject.Find("UI Root (2D)").transform.localScale.y, 6);
+		Assert.Equal(new Vector3(876f, 588f, 0.75f), GameObject.Find("Sprite (Background)").transform.localScale);
+		Assert.Equal(new Vector3(480f, 320f, 1f), GameObject.Find("MMScaler").transform.localScale);
+		Assert.Equal(1f / 320f, GameObject.Find("Inverter").transform.localScale.y, 6);
 		Assert.Null(GameObject.Find("FramerateController"));
 		Assert.Equal(60, Application.targetFrameRate);
 		Assert.Equal("59", GameObject.Find("Label (FPS)").GetComponent<UILabel>().text);

@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA", DataFolder);
 		Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", null);
+		Environment.SetEnvironmentVariable("GAME_SCREEN", null);
 		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1");
 		HostConsole.PaceToRealTime = false;
 		HostConsole.Output = TextWriter.Null;

@@ -159,6 +159,24 @@ public class MainMenuTests : GameTest
 	}
 
 	[Fact]
+	public void OnAPhoneTheJoystickWalksTheThiefToTheTreasureAndTheExit()
+	{
+		Environment.SetEnvironmentVariable("GAME_PLATFORM", "Android");
+		LocalResourceManager.Instance.SaveLevel("Vault", Level("Vault", false));
+		ToMenu();
+		Console("click Story Mode");
+		Until("Vault");
+		Console("click Vault");
+		Console("click Play");
+		Playing();
+		Vector3 at = UICamera.eventHandler.camera.WorldToScreenPoint(GameObject.Find("Thumb").transform.position);
+		Console(string.Format(System.Globalization.CultureInfo.InvariantCulture, "touch 0 {0} {1} Began", at.x, at.y));
+		Console(string.Format(System.Globalization.CultureInfo.InvariantCulture, "touch 0 {0} {1} Moved", at.x + 100f, at.y));
+		Console("wait 2");
+		Assert.Equal(LevelState.Won, GameManager.Instance.ActiveLevelPlayer.CurrentLevelState);
+	}
+
+	[Fact]
 	public void WinningReturnsToTheMenuOnceTheWinPanelLeavesAndBeingCaughtShowsTheLosePanel()
 	{
 		LocalResourceManager.Instance.SaveLevel("Guarded", Level("Guarded", true));

@@ -1,6 +1,7 @@
 // The development scenes: the level menu that opens the editor, and the prototypes (maths checks,
 // the dragged path and its follower, the hover menu item, the pinch printer, the screen and
-// platform scripts); and the touch joystick and level picture taker of "LevelPlayer_Promo".
+// platform scripts); the touch joystick of both level players, and the level picture taker of
+// "LevelPlayer_Promo".
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -50,8 +51,13 @@ public static partial class Scenes
 		touchOnly.desktop = false;
 		touchOnly.web = false;
 
+		// The UI root lays out by its manual height (768, the screen the scene is built for), which
+		// DPICompensator shrinks on small screens.
 		Transform anchor = UIRootWithAnchor();
-		DPICompensator dpi = anchor.parent.parent.gameObject.AddComponent<DPICompensator>();
+		UIRoot uiRoot = anchor.root.GetComponent<UIRoot>();
+		uiRoot.automatic = false;
+		uiRoot.manualHeight = 768;
+		DPICompensator dpi = uiRoot.gameObject.AddComponent<DPICompensator>();
 		UISprite background = Sprite(anchor, "Sprite (Background)", "background");
 		background.transform.localScale = new Vector3(768f, 768f, 1f);
 		background.gameObject.AddComponent<Stretcher>().dpiCompensator = dpi;
@@ -91,11 +97,19 @@ public static partial class Scenes
 			yield return "hover " + item.name + " material=" + item.renderer.material.name;
 	}
 
-	/// <summary>For "LevelPlayer_Promo": the touch joystick on the play panel, kept on phones and
-	/// in the editor (PlayerCharacter reads it there), and the level picture taker on the main
-	/// camera, which works in the editor only. The UI camera sees in front of and behind its
-	/// plane (near -10, far 10, as NGUI's 2D camera has), so that touches reach the joystick.</summary>
+	/// <summary>For "LevelPlayer_Promo": the touch joystick on the play panel and the level picture
+	/// taker on the main camera, which works in the editor only.</summary>
 	public static NGUIJoystick AddPromoTouchAndThumbnail(Transform playPanel, GameObject mainCamera)
+	{
+		NGUIJoystick joystick = AddTouchJoystick(playPanel);
+		mainCamera.AddComponent<DevLevelThumbGenerator>();
+		return joystick;
+	}
+
+	/// <summary>For both level players: the touch joystick on the play panel, kept on phones and
+	/// in the editor (PlayerCharacter reads it there). The UI camera sees in front of and behind its
+	/// plane (near -10, far 10, as NGUI's 2D camera has), so that touches reach the joystick.</summary>
+	public static NGUIJoystick AddTouchJoystick(Transform playPanel)
 	{
 		Camera ui = playPanel.root.GetComponentInChildren<Camera>();
 		ui.nearClipPlane = -10f;
@@ -116,8 +130,6 @@ public static partial class Scenes
 		Sprite(thumb.transform, "Sprite (Thumb)", "joystick_thumb").transform.localScale = new Vector3(60f, 60f, 1f);
 		NGUIJoystick joystick = thumb.AddComponent<NGUIJoystick>();
 		joystick.dragCollider = plane;
-
-		mainCamera.AddComponent<DevLevelThumbGenerator>();
 		return joystick;
 	}
 }

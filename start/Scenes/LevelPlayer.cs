@@ -1,7 +1,8 @@
 // The older level player: LevelPlayer plays the level that the main menu chose (a file of the
 // local level folder or a level downloaded from the server), LevelPlayerGUI draws the IMGUI HUD
 // (Pause, Resume, Exit, loot remaining, frame rate), and the NGUI panels fade as LevelPlayer fires
-// them: "Loading", "PlayPanel", "BlackPanel", "WinPanel", "LosePanel", "PausePanel".
+// them: "Loading", "PlayPanel" (with the touch joystick on phones), "BlackPanel", "WinPanel",
+// "LosePanel", "PausePanel".
 using UnityEngine;
 
 public static partial class Scenes
@@ -20,7 +21,7 @@ public static partial class Scenes
 		GameObject loading = FadedPanel(anchor, "Loading", true);
 		Label(loading.transform, "Label (Loading)", "Loading...");
 
-		FadedPanel(anchor, "PlayPanel", true);
+		AddTouchJoystick(FadedPanel(anchor, "PlayPanel", true).transform);
 		GameObject pause = FadedPanel(anchor, "PausePanel", true);
 		Sprite(pause.transform, "Sprite (dim)", "black").alpha = 0.5f;
 

@@ -212,7 +212,9 @@ namespace UnityEngine
 			{
 				if (go.name != name) continue;
 				found = true;
-				Output.WriteLine(name + ": " + go.transform.position + " active=" + go.activeInHierarchy);
+				Camera cam = go.GetComponent<Camera>();
+				Output.WriteLine(name + ": " + go.transform.position + " scale=" + go.transform.localScale.ToString("G4")
+					+ (cam != null ? " fieldOfView=" + cam.fieldOfView.ToString(CultureInfo.InvariantCulture) : "") + " active=" + go.activeInHierarchy);
 			}
 			if (!found) Output.WriteLine(name + ": not found");
 		}

@@ -1,11 +1,25 @@
-// Part of the Unity engine stand-in: a fixed 1024 x 768 screen.
+// Part of the Unity engine stand-in: the screen, of the size and dpi the setting GAME_SCREEN names
+// (default 1024 x 768 at 96 dpi).
 namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width = 1024;
-		public static int height = 768;
-		public static float dpi = 96f;
+		static string setting;
+		static int w, h;
+		static float d;
+
+		// Reads the setting again when it has changed; SetResolution holds until then.
+		static void Read()
+		{
+			string now = Engine.ScreenSetting;
+			if (now == setting) return;
+			setting = now;
+			Engine.ParseScreen(now, out w, out h, out d);
+		}
+
+		public static int width { get { Read(); return w; } }
+		public static int height { get { Read(); return h; } }
+		public static float dpi { get { Read(); return d; } }
 		public static bool fullScreen;
 		public static bool showCursor = true;
 		public static bool lockCursor;
@@ -14,8 +28,9 @@ namespace UnityEngine
 
 		public static void SetResolution(int w, int h, bool full)
 		{
-			width = w;
-			height = h;
+			Read();
+			Screen.w = w;
+			Screen.h = h;
 			fullScreen = full;
 		}
 	}
