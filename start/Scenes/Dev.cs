@@ -107,14 +107,9 @@ public static partial class Scenes
 	}
 
 	/// <summary>For both level players: the touch joystick on the play panel, kept on phones and
-	/// in the editor (PlayerCharacter reads it there). The UI camera sees in front of and behind its
-	/// plane (near -10, far 10, as NGUI's 2D camera has), so that touches reach the joystick.</summary>
+	/// in the editor (PlayerCharacter reads it there).</summary>
 	public static NGUIJoystick AddTouchJoystick(Transform playPanel)
 	{
-		Camera ui = playPanel.root.GetComponentInChildren<Camera>();
-		ui.nearClipPlane = -10f;
-		ui.farClipPlane = 10f;
-
 		// The stick sits at the bottom left; its drag plane lies behind the thumb.
 		GameObject stick = Make("Joystick", playPanel);
 		stick.transform.localPosition = new Vector3(-380f, -250f, 0f);

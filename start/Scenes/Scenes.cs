@@ -32,7 +32,8 @@ public static partial class Scenes
 		return go;
 	}
 
-	/// <summary>The NGUI root with its orthographic UI camera; widgets go under "Camera/Anchor".</summary>
+	/// <summary>The NGUI root with its orthographic UI camera, which sees in front of and behind its plane
+	/// (near -10, far 10, as NGUI's 2D camera has) so that presses reach the widgets; widgets go under "Camera/Anchor".</summary>
 	public static Transform UIRootWithAnchor()
 	{
 		GameObject root = Make("UI Root (2D)", null, typeof(UIRoot));
