@@ -22,7 +22,7 @@ public class DashButtonScript : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        if (player == null)
+        if (player == null && GameManager.Instance.ActiveLevelPlayer != null)
         {
             player = GameManager.Instance.ActiveLevelPlayer.ActivePlayerCharacter;
         }

@@ -42,7 +42,7 @@ public class LosePanel : MonoBehaviour, IGMEventListener
 
                 if (actionTimer == null)
                 {
-                    RealTimeActionTimer.AttachActionTimerWithAction(this, 0.05f, () => AttachTweenerTopToCenter());
+                    actionTimer = RealTimeActionTimer.AttachActionTimerWithAction(this, 0.05f, () => AttachTweenerTopToCenter());
                 }
             }
         }
@@ -55,7 +55,7 @@ public class LosePanel : MonoBehaviour, IGMEventListener
 
         if (actionTimer == null)
         {
-            RealTimeActionTimer.AttachActionTimerWithAction(this, 0.45f, () =>
+            actionTimer = RealTimeActionTimer.AttachActionTimerWithAction(this, 0.45f, () =>
             {
                 AttachTweenerCenterToBottom();
                 GameManager.Instance.FireEventWithName("RestartLevel");

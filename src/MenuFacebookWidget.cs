@@ -50,7 +50,7 @@ public class MenuFacebookWidget : MonoBehaviour, IGMEventListener
 		GameManager.DeregisterIGMEventListener(this);
 	}
 
-	private void OnEnabled()
+	private void OnEnable()
 	{
 		prevRealTimeSinceStartup = Time.realtimeSinceStartup;
 	}
@@ -124,6 +124,7 @@ public class MenuFacebookWidget : MonoBehaviour, IGMEventListener
 		else if (e.EventType == "PauseLevel")
 		{
 			mainWidgetOpen = true;
+			if (privacyOpen) buttonLabel.text = "Log in";
 			privacyOpen = false;
 		}
 		else if (e.EventType == "LevelWon")
@@ -133,6 +134,7 @@ public class MenuFacebookWidget : MonoBehaviour, IGMEventListener
 		else if (e.EventType == "FacebookWidgetClose")
 		{
 			mainWidgetOpen = false;
+			if (privacyOpen) buttonLabel.text = "Log in";
 			privacyOpen = false;
 		}
 		else if (e.EventType == "MenuBoxOpened")
@@ -154,6 +156,7 @@ public class MenuFacebookWidget : MonoBehaviour, IGMEventListener
 		}
 		else if (e.EventType == "LevelBoxPlayButtonPressed")
 		{
+			if (privacyOpen) buttonLabel.text = "Log in";
 			privacyOpen = false;
 			mainWidgetOpen = false;
 		}

@@ -46,6 +46,7 @@ public class MusicManager : MonoBehaviour, IGMEventListener
 		set
 		{
 			volumeScale = Mathf.Clamp01(value);
+			SetVolume(unscaledVolume);
 		}
 	}
 		
@@ -66,6 +67,11 @@ public class MusicManager : MonoBehaviour, IGMEventListener
 		this.sfx[0] = (AudioClip)Resources.Load("SFX/pickup_alt");
 		this.sfx[1] = (AudioClip)Resources.Load("SFX/gruntsound");
 	
+	}
+	
+	void OnDestroy()
+	{
+		GameManager.DeregisterIGMEventListener(this);
 	}
 	
 	public void EventFired(GMEvent e)
@@ -186,7 +192,7 @@ public class MusicManager : MonoBehaviour, IGMEventListener
 				src.panLevel = 0f;
 				src.clip = sfx[i];
 				src.loop = false;
-				src.volume = effectVolume;
+				src.volume = volumeScale * effectVolume;
 				src.Play();
 				sfxSources.Add(src);
 				sfxVolumes.Add(effectVolume);

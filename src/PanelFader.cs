@@ -98,11 +98,11 @@ public class PanelFader : MonoBehaviour, IGMEventListener {
 		// Update fade amount.
 		float dt = Time.realtimeSinceStartup - prevRealTime;
 		prevRealTime = Time.realtimeSinceStartup;
-		// Example: with fadeSpeed 1, a 0.25 s gap moves fade by 0.25, so a full fade takes about 1
-		// / fadeSpeed seconds.
-		fade += fadeDir * dt * fadeSpeed;
+		// Example: with fadeSpeed 1, a 0.05 s gap moves fade by 0.05, so a full fade takes about 1
+		// / fadeSpeed seconds; a gap over 0.1 s counts as 0.05 s.
 		if(dt > 0.1f)
 			dt = 0.05f;
+		fade += fadeDir * dt * fadeSpeed;
 		fade = Mathf.Clamp01(fade);
 		for(int i=0; i<fadingWidgets.Length; i++)
 			fadingWidgets[i].alpha = originalAlpha[i] * fade;

@@ -103,7 +103,7 @@ public class PlayerCharacter : MonoBehaviour, IGMEventListener {
 	void Update()
 	{
 		// Handle gravity
-		if(gravityEnabled && collisionFlags == CollisionFlags.Below)
+		if(!gravityEnabled || collisionFlags == CollisionFlags.Below)
 		{
 			fallVelocity = 0.0f;
 		} else {
@@ -130,7 +130,7 @@ public class PlayerCharacter : MonoBehaviour, IGMEventListener {
 		float appliedSpeed = (dashDuration > 0) ? dashSpeed: speed;
 		var appliedAxes = (dashDuration > 0) ? dashAxes : axes;
 		moveDelta = new Vector3(appliedAxes.x * appliedSpeed * Time.deltaTime,
-					fallVelocity,
+					fallVelocity * Time.deltaTime,
 					appliedAxes.y * appliedSpeed * Time.deltaTime);
 		if(Input.GetKeyDown(KeyCode.J)) {
 			Debug.Log(string.Format("appliedAxes={0}, appliedSpeed={1}, deltaTime={2}", appliedAxes, appliedSpeed, Time.deltaTime));
@@ -180,7 +180,7 @@ public class PlayerCharacter : MonoBehaviour, IGMEventListener {
 		// Yaw handling
 		if(appliedAxes.sqrMagnitude > 0.01f)
 		{
-			var desired = new Vector3(axes.x, 0, axes.y);
+			var desired = new Vector3(appliedAxes.x, 0, appliedAxes.y);
 			lookCurrent = Vector3.RotateTowards(lookCurrent, desired, 8.0f * Time.deltaTime, 1.0f * Time.deltaTime);
 			transform.LookAt(transform.position + lookCurrent);
 		}

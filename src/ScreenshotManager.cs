@@ -48,6 +48,8 @@ public class ScreenshotManager : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();
 		//Take/get the screenshot
+		if(tex.width != Screen.width || tex.height != Screen.height)
+			tex.Resize(Screen.width, Screen.height);
 		tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
 		//Make calculations for the Texture
 		tex.Apply(false);

@@ -1,4 +1,5 @@
-// The event relay every script talks through, and the maths of the patrol viewer.
+// The event relay every script talks through, the music manager's volume, and the maths of the
+// patrol viewer.
 using System.Collections.Generic;
 using Xunit;
 
@@ -33,6 +34,17 @@ public class CoreTests : GameTest
 		GameManager.Instance.FireEvent(new GMEvent("Pong"));
 		Assert.Equal(new[] { "Ping" }, a.Seen);
 		Assert.Equal(new[] { "Ping", "Pong" }, b.Seen);
+	}
+
+	[Fact]
+	public void VolumeScalesThePlayingMusicAndEachNewEffect()
+	{
+		MusicManager music = MusicManager.Instance;
+		music.PlayMusic("Impact Moderato");
+		music.Volume = 0.5f;
+		Assert.Equal(0.5f, music.GetComponents<UnityEngine.AudioSource>()[0].volume);
+		music.PlayEffect("pickup_alt", 0.72f);
+		Assert.Equal(0.36f, music.GetComponents<UnityEngine.AudioSource>()[1].volume, 4);
 	}
 
 	[Fact]

@@ -142,6 +142,14 @@ public class PackMenuAndPlayTests : GameTest
 	{
 		Play(2);
 		DashButtonScript button = GameObject.Find("Button (Dash)").GetComponent<DashButtonScript>();
+		// Lifted 1 m, the thief falls as gravity pulls it: about 0.15 m in a sixth of a second, then lands.
+		Engine.RunFor(1f);
+		Player.ActivePlayerCharacter.transform.position += Vector3.up;
+		float y = Thief.y;
+		Engine.RunFor(1f / 6f);
+		Assert.InRange(y - Thief.y, 0.05f, 0.3f);
+		Engine.RunFor(1f);
+		Assert.InRange(y - Thief.y, 0.95f, 1.05f);
 		float x = Thief.x;
 		Console("hold RightArrow+Space 0.5");
 		Assert.True(Thief.x - x > 2.5f, "dashed " + (Thief.x - x));
