@@ -149,6 +149,13 @@ public class TouchTracker : MonoBehaviour {
 						removalList.Add(Input.touches[i].fingerId);
 						if (firedDragEventIds.Contains(Input.touches[i].fingerId)) {
 							firedDragEventIds.Remove(Input.touches[i].fingerId);
+							if (pinchEventTouchIds[0] == Input.touches[i].fingerId || pinchEventTouchIds[1] == Input.touches[i].fingerId) {
+								pinchEventTouchIds[0] = pinchEventTouchIds[1] = -1;
+								pinchInProgress = false;
+								GameManager.Instance.FireEvent(new GMEvent("touchTrackerPinchEnded"));
+							} else {
+								GameManager.Instance.FireEvent(new GMEvent("touchTrackerDragEnded", Input.touches[i].fingerId));
+							}
 						}
 					break;
 			}
@@ -160,7 +167,8 @@ public class TouchTracker : MonoBehaviour {
 				mousePosOld = Input.mousePosition;
 			} else if (Input.GetMouseButton(0)) {
 				mouseTime += Time.deltaTime;
-				mouseDrag += (Input.mousePosition - mousePosOld).sqrMagnitude;
+				mouseDrag += (Input.mousePosition - mousePosOld).magnitude;
+				mousePosOld = Input.mousePosition;
 				if (mouseDrag >= dragThreshold && !firedDragEventIds.Contains(LEFT_MOUSE_BUTTON)) {
 					GMEvent tdStarted = new GMEvent("touchTrackerDragStarted", LEFT_MOUSE_BUTTON);
 					GameManager.Instance.FireEvent(tdStarted);
@@ -217,8 +225,18 @@ public class TouchTracker : MonoBehaviour {
 		if (id == LEFT_MOUSE_BUTTON) {
 			return new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 		} else {
-			return new Vector2(Input.touches[id].position.x, Screen.height - Input.touches[id].position.y);
+			return new Vector2(TouchById(id).position.x, Screen.height - TouchById(id).position.y);
 		}
+	}
+	
+	//Finger ids are not positions in Input.touches once an earlier finger has lifted.
+	public static Touch TouchById(int id) {
+		foreach (Touch touch in Input.touches) {
+			if (touch.fingerId == id) {
+				return touch;
+			}
+		}
+		return new Touch();
 	}
 	
 	//Values originating from iPhone are oriented with an origin at bottom-left.
@@ -230,20 +248,20 @@ public class TouchTracker : MonoBehaviour {
 	
 	//UTILITY METHODS FOR PINCHING
 	public Vector2 PinchPosition() {
-		Vector2 a = Input.touches[pinchEventTouchIds[0]].position;
-		Vector2 b = Input.touches[pinchEventTouchIds[1]].position;
+		Vector2 a = TouchById(pinchEventTouchIds[0]).position;
+		Vector2 b = TouchById(pinchEventTouchIds[1]).position;
 		return FlipYCoordinate((a + b) * 0.5f);
 	}
 	
 	public float PinchDistance() {
-		Vector2 a = Input.touches[pinchEventTouchIds[0]].position;
-		Vector2 b = Input.touches[pinchEventTouchIds[1]].position;
+		Vector2 a = TouchById(pinchEventTouchIds[0]).position;
+		Vector2 b = TouchById(pinchEventTouchIds[1]).position;
 		return Vector2.Distance(a, b);
 	}
 	
 	public float PinchRotation() {
-		Vector2 a = Input.touches[pinchEventTouchIds[0]].position;
-		Vector2 b = Input.touches[pinchEventTouchIds[1]].position;
+		Vector2 a = TouchById(pinchEventTouchIds[0]).position;
+		Vector2 b = TouchById(pinchEventTouchIds[1]).position;
 		Vector2 diff = b - a;
 		return Mathf.Atan2(diff.y, diff.x);
 	}

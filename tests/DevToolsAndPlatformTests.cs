@@ -141,6 +141,23 @@ public class DevToolsAndPlatformTests : GameTest
 		Console("touch 1 660 384 moved");
 		Engine.Step(2);
 		Assert.InRange(Camera.main.transform.position.y, height - 4f, height - 2f);
+
+		// After finger 0 lifts, finger 1 taps a tile, then drags the view.
+		Console("touch 0 380 384 ended");
+		Console("touch 1 660 384 ended");
+		Vector3 a = Camera.main.WorldToScreenPoint(new Vector3(3f, 0f, 4f)), b = Camera.main.WorldToScreenPoint(new Vector3(5f, 0f, 3f));
+		Touch(0, a, "began");
+		Touch(1, b, "began");
+		Touch(0, a, "ended");
+		Touch(1, b, "ended");
+		Assert.Contains(GUI.Controls, c => c.Kind == "Label" && c.Text == "5, 3");
+		Touch(0, a, "began");
+		Touch(1, b, "began");
+		Touch(0, a, "ended");
+		Vector3 before = Camera.main.transform.position;
+		for (int i = 1; i <= 3; i++) Touch(1, b + new Vector3(40f * i, 0f, 0f), "moved");
+		Assert.True(Camera.main.transform.position.x < before.x - 0.3f);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
@@ -216,6 +233,20 @@ public class DevToolsAndPlatformTests : GameTest
 		Console("touch 0 350 384 ended");
 		Console("touch 1 700 384 ended");
 		Assert.Equal(new[] { "DragStarted 0", "DragEnded 0", "PinchStarted", "PinchEnded", "DragEnded 1" }, events.Seen);
+
+		// Fingers 1 and 2 pinch after finger 0 has lifted; a cancelled finger ends the pinch.
+		events.Seen.Clear();
+		Console("touch 0 300 300 began");
+		Console("touch 1 400 384 began");
+		Console("touch 0 300 300 ended");
+		Console("touch 2 600 384 began");
+		Console("touch 1 350 384 moved");
+		Console("touch 2 650 384 moved");
+		log = Captured(() => Console("touch 2 700 384 moved"));
+		Assert.Contains("Pinching! (525.0, 384.0), 350", log);
+		Console("touch 2 700 384 canceled");
+		Assert.Equal(new[] { "Clicked 0", "DragStarted 1", "DragEnded 1", "PinchStarted", "PinchEnded" }, events.Seen);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]

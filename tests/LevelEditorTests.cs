@@ -363,6 +363,11 @@ public class LevelEditorTests : GameTest
 		Clicks("Multi-selection");
 		Console("wait 0.1");
 		Assert.Equal(new[] { "4,1" }, Selected());
+
+		// A press that slips two pixels is still a tap.
+		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(5f, 0f, 1f));
+		Console(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {1}", p.x, p.y, p.x + 2f));
+		Assert.Equal(new[] { "5,1" }, Selected());
 	}
 
 	[Fact]
