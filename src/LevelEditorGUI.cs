@@ -103,19 +103,19 @@ public class LevelEditorGUI : MonoBehaviour, IGMEventListener
 				else {
 					firstDragFrame = true;
 				}
-				
-				// Clear out the Double-click feedback
-				if (exitTimer >= 0f) {
-					exitTimer -= Time.deltaTime;
-					if (exitTimer < 0f) {
-						exitTimer = 0f;
-					}
-				}
 				break;
 				
 			default:
 				// Nada
 				break;
+		}
+		
+		// Clear out the Double-click feedback
+		if (exitTimer >= 0f) {
+			exitTimer -= Time.deltaTime;
+			if (exitTimer < 0f) {
+				exitTimer = 0f;
+			}
 		}
 	}
 	
@@ -239,7 +239,10 @@ public class LevelEditorGUI : MonoBehaviour, IGMEventListener
 		levelEditor.MultiSelectMode = GUI.Toggle(multiSelectBoxRect, levelEditor.MultiSelectMode, "Multi-selection");
 		GUI.enabled = (touchSelectionPlane != null);
 		Rect baseGridActiveToggleRect = GUIRectTracker.Instance.CreateRect(Screen.width/2+35, Screen.height-30, 140, 40);
-		touchSelectionPlane.renderer.enabled = GUI.Toggle(baseGridActiveToggleRect, touchSelectionPlane.renderer.enabled, "Show grid");
+		bool showGrid = GUI.Toggle(baseGridActiveToggleRect, touchSelectionPlane != null && touchSelectionPlane.renderer.enabled, "Show grid");
+		if (touchSelectionPlane != null) {
+			touchSelectionPlane.renderer.enabled = showGrid;
+		}
 	}
 	
 	private void DrawTileScroller() {
@@ -452,6 +455,7 @@ public class LevelEditorGUI : MonoBehaviour, IGMEventListener
 		}
 		else if (e.EventType.Equals("TilesetCleared")) {
 			currentTileset = null;
+			rectangleList.Clear();
 		}
 		else if (e.EventType.Equals("TileTypeChanged") && e.EventArgs.Length == 1) {
 			

@@ -158,6 +158,10 @@ public class LevelEditorTests : GameTest
 		Clicks("3D");
 		Assert.False(Camera.main.orthographic);
 
+		// While the tileset loads anew, the old thumbnails take no tap.
+		Level.LevelTileset.LoadTileset(Level.tilesetLocation);
+		TapControl(thumbs[1]);
+
 		Vector3 before = Camera.main.transform.position;
 		Console("drag 600 300 500 300");
 		Assert.True(Camera.main.transform.position.x > before.x + 0.5f);
