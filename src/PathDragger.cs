@@ -37,7 +37,7 @@ public class PathDragger : MonoBehaviour {
 				RaycastHit hit = new RaycastHit();
 				bool hitPlaneAttempt = plane.collider.Raycast(ray, out hit, 1000.0f);
 				
-				if( (hit.point - transform.position).sqrMagnitude < dragStartThreshold * dragStartThreshold) {
+				if(hitPlaneAttempt && (hit.point - transform.position).sqrMagnitude < dragStartThreshold * dragStartThreshold) {
 					dragState = DragState.Dragging;
 					path.Clear();
 				}

@@ -10,6 +10,11 @@ public class PinchEventTester : MonoBehaviour, IGMEventListener
 		GameManager.Instance.RegisterIGMEventListener(this);
 	}
 
+	void OnDestroy()
+	{
+		GameManager.DeregisterIGMEventListener(this);
+	}
+
 	void Update()
 	{
 		if(isPinching)

@@ -54,7 +54,7 @@ public class ScrollingButtonList {
 		}
 		scrollPosition = GUI.BeginScrollView(drawRect, scrollPosition, new Rect(0, 0, scrollWidth, scrollHeight));
 			float buttonDepth = 0f;
-			Color oldColor = GUI.contentColor;
+			Color oldColor = GUI.color;
 			for (int i = 0; i < buttonCount; i++) {
 				Rect buttonRect = new Rect(0, buttonDepth, scrollWidth, buttonHeight);
 				if (i == selectedIdx) {
