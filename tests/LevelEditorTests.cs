@@ -158,6 +158,10 @@ public class LevelEditorTests : GameTest
 		Clicks("3D");
 		Assert.False(Camera.main.orthographic);
 
+		// While the tileset loads anew, the old thumbnails take no tap.
+		Level.LevelTileset.LoadTileset(Level.tilesetLocation);
+		TapControl(thumbs[1]);
+
 		Vector3 before = Camera.main.transform.position;
 		Console("drag 600 300 500 300");
 		Assert.True(Camera.main.transform.position.x > before.x + 0.5f);
@@ -363,6 +367,11 @@ public class LevelEditorTests : GameTest
 		Clicks("Multi-selection");
 		Console("wait 0.1");
 		Assert.Equal(new[] { "4,1" }, Selected());
+
+		// A press that slips two pixels is still a tap.
+		Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(5f, 0f, 1f));
+		Console(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {1}", p.x, p.y, p.x + 2f));
+		Assert.Equal(new[] { "5,1" }, Selected());
 	}
 
 	[Fact]
