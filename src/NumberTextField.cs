@@ -59,7 +59,14 @@ public class NumberTextField
             }
             catch( Exception )
             {
-                currentVal = 0;
+                if( constrainFloat != null )
+                {
+                    currentVal = constrainFloat( 0 );
+                }
+                else
+                {
+                    currentVal = 0;
+                }
             }
         }
 

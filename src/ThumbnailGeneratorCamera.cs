@@ -23,7 +23,7 @@ public class ThumbnailGeneratorCamera : MonoBehaviour {
 		generatorScript.thumbnail = new Texture2D(generatorScript.thumbnailWidth,generatorScript.thumbnailHeight,TextureFormat.ARGB32,false);
 
 		//Take/get the screenshot
-		generatorScript.thumbnail.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+		generatorScript.thumbnail.ReadPixels(new Rect(0, 0, generatorScript.thumbnailWidth, generatorScript.thumbnailHeight), 0, 0);
 
 		//Make calculations for the Texture
 		generatorScript.thumbnail.Apply();

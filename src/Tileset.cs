@@ -48,7 +48,7 @@ public class Tileset : MonoBehaviour, IGMEventListener {
 			return generateThumbnails;
 		}
 		set {
-			generateThumbnails = true;
+			generateThumbnails = value;
 		}
 	}
 	
@@ -80,9 +80,10 @@ public class Tileset : MonoBehaviour, IGMEventListener {
 				return;
 			}
 			if (listDownloader.isDone) {
-				state = TilesetDownloadState.DownloadingTiles;
+				state = TilesetDownloadState.Error;
 				tilesetXml = new XmlDocument();
 				tilesetXml.LoadXml(listDownloader.text);
+				state = TilesetDownloadState.DownloadingTiles;
 				DownloadTiles();
 			}
 		} else if (state == TilesetDownloadState.DownloadingTiles ) {
@@ -217,7 +218,12 @@ public class Tileset : MonoBehaviour, IGMEventListener {
 		if (listDownloader != null) {
 			listDownloader = null;
 		}
+		if (tileDownloader != null)
+			Destroy(tileDownloader);
+		tileDownloader = null;
 		tileTypes.Clear();
+		requiredDirectionsToTileAndOrientation.Clear();
+		tileDownloadQueue.Clear();
 		foreach (KeyValuePair<string, GameObject> kvp in tiles) {
 			Object.Destroy(kvp.Value);
 		}
@@ -251,7 +257,7 @@ public class Tileset : MonoBehaviour, IGMEventListener {
 		string author = "No author";
 		
 		// preliminary data
-		XmlNode root = tilesetXml.ChildNodes[0];
+		XmlNode root = tilesetXml.DocumentElement;
 		if (root.Name == "tileset") {
 			foreach(XmlNode child in root) {
 				if (child.Name == "name") {
@@ -264,6 +270,7 @@ public class Tileset : MonoBehaviour, IGMEventListener {
 					if (child.Attributes["name"]   == null) success=false;
 					if (child.Attributes["asset"]   == null) success=false;
 					if (child.Attributes["order"]  == null) success=false;
+					if (child.Attributes["connections"] == null) success=false;
 					if (!success) {
 						print ("Warning: Incomplete node found in Tileset XML.");
 					} else {
@@ -340,7 +347,7 @@ public class Tileset : MonoBehaviour, IGMEventListener {
 		if (thumbnails == null || id < 0 || id >= thumbnails.Count) {
 			return null;
 		} else {
-			return (thumbnails[tileTypes[id]]);
+			return GetThumbnail(tileTypes[id]);
 		}
 	}
 	

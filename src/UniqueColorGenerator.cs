@@ -70,7 +70,7 @@ public class UniqueColorGenerator : MonoBehaviour
             return ColorFromArgb( 255, v, p, q );
     }
 
-    public static Color ColorFromArgb( int alpha, int red, int blue, int green )
+    public static Color ColorFromArgb( int alpha, int red, int green, int blue )
     {
         return new Color( (float) red / (float) 255,
                           (float) green / (float) 255,

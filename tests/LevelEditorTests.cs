@@ -384,6 +384,65 @@ public class LevelEditorTests : GameTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	static Tileset NewTileset(string path, string xml)
+	{
+		Engine.RegisterResource(path, () => new TextAsset(xml));
+		return new GameObject("Tiles").AddComponent<Tileset>();
+	}
+
+	static string TileType(string name, string asset, string connections)
+	{
+		return "<tiletype name=\"" + name + "\" asset=\"Tiles/" + asset + "\" connections=\"" + connections + "\" order=\"0\"/>";
+	}
+
+	[Fact]
+	public void ATilesetReadsPastAnXmlDeclarationAndALoadKeepsNothingOfTheOneBefore()
+	{
+		OpenNew(8);
+		Tileset t = NewTileset("tilesets/test_two", "<?xml version=\"1.0\" encoding=\"utf-8\"?><tileset>" + TileType("floor", "floor", "") + TileType("wall_end", "wall_end", "N") + "</tileset>");
+		Engine.RegisterResource("tilesets/test_one", () => new TextAsset("<tileset>" + TileType("floor", "floor", "") + "</tileset>"));
+		t.GenerateThumbnails = false;
+		t.LoadTileset("tilesets/test_two");
+		Assert.True(StepUntil(() => t.State == TilesetDownloadState.DownloadComplete));
+		Assert.Equal(2, t.TileCount);
+		Engine.Step(30);
+		Assert.Equal(0, t.GetThumbnailCount());
+
+		TileOrientation turn;
+		t.LoadTileset("tilesets/test_one");
+		Assert.True(StepUntil(() => t.State == TilesetDownloadState.DownloadComplete));
+		Assert.Null(t.GetTileByDirectionsNeeded("N", out turn));
+		t.LoadTileset("tilesets/test_two");
+		t.LoadTileset("tilesets/test_one");
+		Assert.True(StepUntil(() => t.State == TilesetDownloadState.DownloadComplete));
+		Assert.Equal(1, t.TileCount);
+	}
+
+	[Fact]
+	public void ATileWithoutThumbnailHasNoneAndAListThatFailsToDownloadIsAnError()
+	{
+		OpenNew(8);
+		Tileset t = NewTileset("tilesets/test_ghost", "<tileset>" + TileType("ghost", "none", "") + TileType("floor", "floor", "") + "</tileset>");
+		t.LoadTileset("tilesets/test_ghost");
+		Assert.True(StepUntil(() => t.State == TilesetDownloadState.DownloadComplete && t.GetThumbnailCount() == 1));
+		Assert.Null(t.GetThumbnail(0));
+
+		StartServer();
+		t.LoadTileset(Environment.GetEnvironmentVariable("GAME_SERVER") + "/tilesets/missing.xml");
+		Assert.True(StepUntil(() => t.State != TilesetDownloadState.DownloadingList));
+		Assert.Equal(TilesetDownloadState.Error, t.State);
+	}
+
+	[Fact]
+	public void AnEmptyUnfocusedNumberFieldTakesItsRangeAndPatrolHuesKeepTheirOrder()
+	{
+		NumberTextField field = new NumberTextField();
+		float value = 3f;
+		field.Draw(new Rect(0, 0, 50, 20), ref value, NumberTextField.Clamp(1f, 5f));
+		Assert.Equal(1f, value);
+		Assert.Equal(new Color(0f, 1f, 0f, 1f), UniqueColorGenerator.ColorFromHSV(120, 1, 1));
+	}
+
 	static void AssertLoadedBack()
 	{
 		Assert.Equal("Vault", Level.title);
