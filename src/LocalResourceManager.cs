@@ -131,10 +131,11 @@ public sealed class LocalResourceManager
 		string[] names = Directory.GetFiles(levelDirectory);
 		for(int i=0;i<names.Length;i++)
 		{
-			if(names[i].StartsWith(".") || names[i].EndsWith(".meta")) continue;
+			if(System.IO.Path.GetFileName(names[i]).StartsWith(".") || names[i].EndsWith(".meta") || names[i].EndsWith(".backup")) continue;
 			string value = names[i];
 			int endIdx = Mathf.Max(value.LastIndexOf('\\'),value.LastIndexOf('/'));
 			int startIdx = value.LastIndexOf('.');
+			if(startIdx <= endIdx) startIdx = value.Length;
 			value = value.Substring(endIdx+1, startIdx-endIdx-1);
 			
 			levelNames.Add(value);
@@ -164,7 +165,7 @@ public sealed class LocalResourceManager
 
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.LoadXml(data.text);
-			XmlNode rootNode = xmlDoc.ChildNodes[0];
+			XmlNode rootNode = xmlDoc.DocumentElement;
 			
 			// Validating the document
 			if(rootNode.Name == "localtilesetlist") {
@@ -252,7 +253,7 @@ public sealed class LocalResourceManager
 			}
 			
 			// Save
-			using(StreamWriter sw = new StreamWriter(path, false, Encoding.ASCII)) {
+			using(StreamWriter sw = new StreamWriter(path, false, new UTF8Encoding(false))) {
 				sw.Write(doc.OuterXml);
 			}
 			

@@ -347,4 +347,16 @@ public class MainMenuTests : GameTest
 		Assert.Equal(new[] { "Tower", "Vault" }, names);
 		Assert.Null(LocalResourceManager.Instance.GetLevelName(2));
 	}
+
+	[Fact]
+	public void TheLevelListSkipsHiddenFilesAndNamesAFileWithoutExtension()
+	{
+		string folder = System.IO.Path.Combine(DataFolder, "levels");
+		Assert.Equal(0, LocalResourceManager.Instance.LevelCount);
+		File.WriteAllText(System.IO.Path.Combine(folder, ".Vault.level"), "");
+		File.WriteAllText(System.IO.Path.Combine(folder, "Tower"), "<tiledlevel/>");
+		LocalResourceManager.Instance.PopulateLevelList();
+		Assert.Equal(1, LocalResourceManager.Instance.LevelCount);
+		Assert.Equal("Tower", LocalResourceManager.Instance.GetLevelName(0));
+	}
 }

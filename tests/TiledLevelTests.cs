@@ -60,4 +60,14 @@ public class TiledLevelTests : GameTest
 		Assert.Equal("RoundTrip", loaded.title);
 		Assert.Equal(saved, Describe(loaded));
 	}
+
+	[Fact]
+	public void ALevelNamedWithAnAccentedLetterIsSavedAsItIs()
+	{
+		typeof(LocalResourceManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+		doc.LoadXml("<tiledlevel><name string=\"Café\"/></tiledlevel>");
+		Assert.True(LocalResourceManager.Instance.SaveLevel("Café", doc));
+		Assert.Contains("\"Café\"", File.ReadAllText(System.IO.Path.Combine(DataFolder, "levels", "Café.level")));
+	}
 }
