@@ -77,7 +77,7 @@ public class LevelCollection {
 		Packs[0].Levels[0].Name = "Lobby";
 		Packs[0].Levels[0].Description = "Lobby description";
 		Packs[0].Levels[0].ImagePath = "p0l0_image";
-		Packs[0].Levels[0].DataPath = "p0l1_data";
+		Packs[0].Levels[0].DataPath = "p0l0_data";
 		Packs[0].Levels[0].Hash = "0000000000000000000000000000000";
 		
 		Packs[0].Levels[1] = new LCLevel();
@@ -105,7 +105,7 @@ public class LevelCollection {
 		Packs[0].Levels[3].Hash = "0000000000000000000000000000000";
 
 		Packs[0].Levels[4] = new LCLevel();
-		Packs[0].Levels[4].Id = 3;
+		Packs[0].Levels[4].Id = 4;
 		Packs[0].Levels[4].Name = "Cubicles";
 		Packs[0].Levels[4].Description = "Cubicles description";
 		Packs[0].Levels[4].ImagePath = "p0l4_image";
@@ -113,7 +113,7 @@ public class LevelCollection {
 		Packs[0].Levels[4].Hash = "0000000000000000000000000000000";
 		
 		Packs[1] = new LCPack();
-		Packs[1].Id = 0;
+		Packs[1].Id = 1;
 		Packs[1].Name = "Starter Pack";
 		Packs[1].Description = "These are the levels which come with Master Thief.";
 		Packs[1].Image = "pack1";
@@ -124,7 +124,7 @@ public class LevelCollection {
 		Packs[1].Levels[0].Name = "P1L0";
 		Packs[1].Levels[0].Description = "Lobby description";
 		Packs[1].Levels[0].ImagePath = "p1l0_image";
-		Packs[1].Levels[0].DataPath = "p1l1_data";
+		Packs[1].Levels[0].DataPath = "p1l0_data";
 		Packs[1].Levels[0].Hash = "0000000000000000000000000000000";
 		
 		Packs[1].Levels[1] = new LCLevel();
@@ -152,7 +152,7 @@ public class LevelCollection {
 		Packs[1].Levels[3].Hash = "0000000000000000000000000000000";
 
 		Packs[1].Levels[4] = new LCLevel();
-		Packs[1].Levels[4].Id = 3;
+		Packs[1].Levels[4].Id = 4;
 		Packs[1].Levels[4].Name = "P1L4";
 		Packs[1].Levels[4].Description = "Cubicles description";
 		Packs[1].Levels[4].ImagePath = "p1l4_image";
