@@ -206,6 +206,7 @@ public class DevLevelEditorMenuCreate : MonoBehaviour, IGMEventListener {
 			PlayerPrefs.SetString("editorstartuptype", "createnew");
 			PlayerPrefs.SetString("createlevel_name", levelName);
 			PlayerPrefs.SetInt("createlevel_size", levelWidth);
+			PlayerPrefs.SetInt("createlevel_height", levelHeight);
 			PlayerPrefs.SetString("createlevel_tileset", LocalResourceManager.Instance.GetTilesetLocation(tilesetSelectedIdx));
 			Application.LoadLevel("LevelEditor");
 		}

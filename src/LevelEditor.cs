@@ -94,7 +94,13 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
                 createSize = PlayerPrefs.GetInt("createlevel_size");
             }
 
-            ResizeLevel(createSize, createSize);
+            int createHeight = createSize;
+            if (PlayerPrefs.HasKey("createlevel_height"))
+            {
+                createHeight = PlayerPrefs.GetInt("createlevel_height");
+            }
+
+            ResizeLevel(createSize, createHeight);
         }
         else
         {

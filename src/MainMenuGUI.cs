@@ -759,6 +759,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 				PlayerPrefs.SetString("editorstartuptype", "createnew");
 				PlayerPrefs.SetString("createlevel_name", createNew_name);
 				PlayerPrefs.SetInt("createlevel_size", createNew_size);
+				PlayerPrefs.SetInt("createlevel_height", createNew_size);
 				PlayerPrefs.SetString("createlevel_tileset", createNew_tileset);
 				TransitionToLevel("LevelEditor");
 			}

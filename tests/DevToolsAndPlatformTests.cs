@@ -50,6 +50,7 @@ public class DevToolsAndPlatformTests : GameTest
 		Engine.Step();
 		Console("field 0 Vault");
 		Console("field 1 12");
+		Console("field 2 20");
 		Console("click Create Level");
 		Assert.Equal("DevLevelMenu", Engine.LoadedScene);
 		Console("click Villain's Lair");
@@ -58,6 +59,7 @@ public class DevToolsAndPlatformTests : GameTest
 		TiledLevel level = EditedLevel();
 		Assert.Equal("Vault", level.title);
 		Assert.Equal(12, level.LevelWidth);
+		Assert.Equal(20, level.LevelDepth);
 		Assert.Equal("tilesets/villainsLair", level.tilesetLocation);
 		Console("click System");
 		Console("click Save Local");
@@ -73,7 +75,7 @@ public class DevToolsAndPlatformTests : GameTest
 		Console("click Edit Level");
 		Assert.Equal("LevelEditor", Engine.LoadedScene);
 		Assert.True(StepUntil(() => EditedLevel().title == "Vault"));
-		Assert.Equal(12, EditedLevel().LevelDepth);
+		Assert.Equal(20, EditedLevel().LevelDepth);
 	}
 
 	static LevelPlayer Player { get { return GameManager.Instance.ActiveLevelPlayer; } }
