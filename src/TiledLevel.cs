@@ -536,6 +536,10 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 										}
 									}
 								}
+								else if(type == "SecurityCamera")
+								{
+									AddObstacle(x, y, "securitycamera");
+								}
 								else if(type == "MotionSensor")
 								{
 									MotionSensor m = AddObstacle(x, y, "motionsensor") as MotionSensor;

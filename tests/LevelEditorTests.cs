@@ -390,6 +390,7 @@ public class LevelEditorTests : GameTest
 		Guard guard = (Guard)Level.ObstacleOnTile(2, 2);
 		Assert.Equal(new[] { "2,2", "5,2" }, guard.patrol.Waypoints.ConvertAll(w => w.x + "," + w.y));
 		Assert.Same(guard, guard.patrol.Waypoints[1].waypointOwner);
+		Assert.IsType<SecurityCamera>(Level.ObstacleOnTile(2, 4));
 		MotionSensor beam = (MotionSensor)Level.ObstacleOnTile(7, 7);
 		Assert.Equal(new Vector2(7f, 3f), beam.EndPoint);
 		Assert.Equal(TileOrientation.East, TiledLevel.GetTileOrientation(beam.EndRot));
