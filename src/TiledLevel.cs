@@ -360,6 +360,22 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 				Destroy(treasures[0].gameObject);
 				treasures.RemoveAt(0);
 			}
+			while(securities.Count > 0)
+			{
+				Destroy(securities[0].gameObject);
+				securities.RemoveAt(0);
+			}
+			while(endZones.Count > 0)
+			{
+				Destroy(endZones[0].gameObject);
+				endZones.RemoveAt(0);
+			}
+			if(startZone != null)
+			{
+				Destroy(startZone.gameObject);
+				startZone = null;
+			}
+			sensorDoors.Clear();
 			
 			// Flags indicating readyness, etc.
 			string title = string.Empty;

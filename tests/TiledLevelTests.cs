@@ -60,4 +60,21 @@ public class TiledLevelTests : GameTest
 		Assert.Equal("RoundTrip", loaded.title);
 		Assert.Equal(saved, Describe(loaded));
 	}
+
+	[Fact]
+	public void ASecondLevelLoadedIntoTheSameLevelReplacesTheFirstOnesObjects()
+	{
+		PlayerPrefs.SetString("selected_level_data_path", "Levels/Pack0/laserhall");
+		Load("LevelPlayer_Promo");
+		Assert.True(StepUntil(() => GameManager.Instance.GetCurrentTiledLevel() != null && GameManager.Instance.GetCurrentTiledLevel().LevelHash != null));
+		TiledLevel level = GameManager.Instance.GetCurrentTiledLevel();
+		string first = level.LevelHash;
+		level.BeginLoadFromString(((TextAsset)Resources.Load("Levels/Pack0/nightwatch")).text);
+		Assert.True(StepUntil(() => level.LevelHash != first));
+		Engine.Step();
+		Assert.Empty(Object.FindObjectsOfType<MotionSensor>());
+		Assert.Single(Object.FindObjectsOfType<Guard>());
+		Assert.Equal("3,1", Places<Treasure>());
+		Assert.Equal("1,7", Places<EndZone>());
+	}
 }
