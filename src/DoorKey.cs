@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -235,10 +236,10 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 		XmlElement doorKey = doc.CreateElement("DoorKey");
 		parent.AppendChild(doorKey);
 		doorKey.SetAttribute("guid", this.doorGuid.ToString());
-		doorKey.SetAttribute("r", this.KeyColor.r.ToString());
-		doorKey.SetAttribute("g", this.KeyColor.g.ToString());
-		doorKey.SetAttribute("b", this.KeyColor.b.ToString());
-		doorKey.SetAttribute("a", this.KeyColor.a.ToString());
+		doorKey.SetAttribute("r", this.KeyColor.r.ToString(CultureInfo.InvariantCulture));
+		doorKey.SetAttribute("g", this.KeyColor.g.ToString(CultureInfo.InvariantCulture));
+		doorKey.SetAttribute("b", this.KeyColor.b.ToString(CultureInfo.InvariantCulture));
+		doorKey.SetAttribute("a", this.KeyColor.a.ToString(CultureInfo.InvariantCulture));
 		
 		// Save tile coordinates
 		foreach(KeyValuePair<int, int> doorCoordinate in this.DoorCoordinates)
@@ -250,7 +251,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 		}
 
 		//Save timer
-		doorKey.SetAttribute("secondsToSteal", this.SecondsToSteal.ToString());
+		doorKey.SetAttribute("secondsToSteal", this.SecondsToSteal.ToString(CultureInfo.InvariantCulture));
 	}
 
 	public void FromXML(XmlElement elt, TiledLevel tiledLevel)
@@ -260,10 +261,10 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 			throw new Exception("DoorKey: Invalid XML element " + elt.Name);
 		}
 
-		this.KeyColor = new Color(float.Parse(elt.Attributes["r"].Value),
-											float.Parse(elt.Attributes["g"].Value),
-											float.Parse(elt.Attributes["b"].Value),
-											float.Parse(elt.Attributes["a"].Value));
+		this.KeyColor = new Color(float.Parse(elt.Attributes["r"].Value, CultureInfo.InvariantCulture),
+											float.Parse(elt.Attributes["g"].Value, CultureInfo.InvariantCulture),
+											float.Parse(elt.Attributes["b"].Value, CultureInfo.InvariantCulture),
+											float.Parse(elt.Attributes["a"].Value, CultureInfo.InvariantCulture));
 
 		foreach(XmlNode child in elt.ChildNodes)
 		{
@@ -274,7 +275,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 
 		//Load timer
 		if (elt.Attributes["secondsToSteal"] != null)
-			this.SecondsToSteal = float.Parse(elt.Attributes["secondsToSteal"].Value);
+			this.SecondsToSteal = float.Parse(elt.Attributes["secondsToSteal"].Value, CultureInfo.InvariantCulture);
 
 	}
 	#endregion

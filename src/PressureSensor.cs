@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml;
 
 public class PressureSensor : Security, ISaveRestorable, ISelectEditable {
@@ -246,10 +247,10 @@ public class PressureSensor : Security, ISaveRestorable, ISelectEditable {
 		XmlElement pressureSensorDataElement = doc.CreateElement("PressureSensorData");
 		parent.AppendChild(pressureSensorDataElement);
 		
-		pressureSensorDataElement.SetAttribute("timeInOffState", timeInOffState.ToString());
-		pressureSensorDataElement.SetAttribute("changeStateTime", changeStateTime.ToString());
-		pressureSensorDataElement.SetAttribute("timeInOnState", timeInOnState.ToString());
-		pressureSensorDataElement.SetAttribute("startTime", startTime.ToString());
+		pressureSensorDataElement.SetAttribute("timeInOffState", timeInOffState.ToString(CultureInfo.InvariantCulture));
+		pressureSensorDataElement.SetAttribute("changeStateTime", changeStateTime.ToString(CultureInfo.InvariantCulture));
+		pressureSensorDataElement.SetAttribute("timeInOnState", timeInOnState.ToString(CultureInfo.InvariantCulture));
+		pressureSensorDataElement.SetAttribute("startTime", startTime.ToString(CultureInfo.InvariantCulture));
 	}
 	
 	public void FromXML(XmlElement elt, TiledLevel tiledLevel)
@@ -260,10 +261,10 @@ public class PressureSensor : Security, ISaveRestorable, ISelectEditable {
 			return;
 		}
 		
-		timeInOffState = float.Parse(elt.Attributes["timeInOffState"].Value);
-		changeStateTime = float.Parse(elt.Attributes["changeStateTime"].Value);
-		timeInOnState = float.Parse(elt.Attributes["timeInOnState"].Value);
-		startTime = float.Parse(elt.Attributes["startTime"].Value);
+		timeInOffState = float.Parse(elt.Attributes["timeInOffState"].Value, CultureInfo.InvariantCulture);
+		changeStateTime = float.Parse(elt.Attributes["changeStateTime"].Value, CultureInfo.InvariantCulture);
+		timeInOnState = float.Parse(elt.Attributes["timeInOnState"].Value, CultureInfo.InvariantCulture);
+		startTime = float.Parse(elt.Attributes["startTime"].Value, CultureInfo.InvariantCulture);
 	}
 	#endregion
 

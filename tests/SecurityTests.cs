@@ -1,6 +1,8 @@
 // Guards, sensors, doors and keys in play; losing and restarting (LevelPlayer_Promo), on
 // the security levels of pack 0 (Levels/Pack0/nightwatch, laserhall, keyguard).
 using System.Collections.Generic;
+using System.Globalization;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -190,6 +192,23 @@ public class SecurityTests : GameTest
 		Assert.True(Thief.x > 3.5f);
 		Assert.Equal(PressureSensor.PressureSensorState.On, plate.currentSensorState);
 		Assert.Equal(LevelState.Playing, State);
+	}
+
+	[Fact]
+	public void PlateAndKeyNumbersReadAndWriteTheSameUnderACommaDecimalLocale()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Play("laserhall");
+			XmlElement saved = new XmlDocument().CreateElement("security");
+			Find<PressureSensor>().ToXML(saved.OwnerDocument, saved);
+			Assert.Equal("0.5", ((XmlElement)saved.FirstChild).GetAttribute("changeStateTime"));
+			Play("keyguard");
+			Assert.Equal(0.8f, Find<DoorKey>().KeyColor.g);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
