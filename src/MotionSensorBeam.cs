@@ -143,6 +143,7 @@ public class MotionSensorBeam : MonoBehaviour {
 		else if (other.gameObject.layer == LayerMask.NameToLayer("Player"))
 		{
 			--playersWithinBeam;
+			playersWithinBeam 	= Mathf.Max(playersWithinBeam, 0);
 		}
     }
     

@@ -195,6 +195,22 @@ public class SecurityTests : GameTest
 	}
 
 	[Fact]
+	public void MotionBeamResetWithTheThiefInsideCatchesItWhenItComesBack()
+	{
+		Play("laserhall");
+		MotionSensorBeam beam = Find<MotionSensorBeam>();
+		Console("hold RightArrow 1.5");
+		WaitUntil(5.5f);
+		Console("hold RightArrow 0.4");
+		Assert.Equal(1, beam.playersWithinBeam);
+		beam.Reset();
+		Console("hold RightArrow 1");
+		WaitUntil(9f);
+		Console("hold LeftArrow 1");
+		Assert.Equal(LevelState.Lost, State);
+	}
+
+	[Fact]
 	public void PlateAndKeyNumbersReadAndWriteTheSameUnderACommaDecimalLocale()
 	{
 		CultureInfo culture = CultureInfo.CurrentCulture;
