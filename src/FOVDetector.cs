@@ -178,7 +178,7 @@ public class FOVDetector : MonoBehaviour
             }
         }
         tris.Clear();
-        int trisCount = baseDivisions + skipCount - 2;
+        int trisCount = baseDivisions + skipCount;
 
         for (int i = 0; i < trisCount; i++)
         {

@@ -228,6 +228,15 @@ public class SecurityTests : GameTest
 	}
 
 	[Fact]
+	public void GuardsVisionConeIsDrawnOutToItsLastRay()
+	{
+		Play("nightwatch");
+		Engine.Step();
+		Mesh cone = Find<FOVDetector>().GetComponent<MeshFilter>().sharedMesh;
+		Assert.Contains(cone.vertexCount - 1, cone.triangles);
+	}
+
+	[Fact]
 	public void PressurePlateCyclesFromItsStartTimeAndWrapsRound()
 	{
 		GameObject go = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Obstacles/PressureSensor"));
