@@ -90,7 +90,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 	{
 		if(GameManager.Exists && GameManager.Instance.GetCurrentTiledLevel() == this)
 		{
-			GameManager.Instance.SetCurrentTiledLevel(this);
+			GameManager.Instance.SetCurrentTiledLevel(null);
 		}
 	}
 	
@@ -319,6 +319,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 		{
 			print ("Warning: Attempting to load invalid local level.");
 			Application.LoadLevel("MainMenu");
+			return;
 		}
 		
 		TextAsset xml = Resources.Load(levelFile) as TextAsset;
@@ -1080,7 +1081,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 	{
 		foreach(Security s in securities)
 		{
-			Vector3 distVector = new Vector3(x, 0.5f, y) - s.transform.position;
+			Vector3 distVector = new Vector3(x, 0.0f, y) - s.transform.position;
 			if(distVector.magnitude < 0.5f)
 			{
 				return s;
