@@ -296,7 +296,7 @@ public class Guard : Security, ISelectEditable, IPatrolable
 		else
 		{
 			Debug.Log(">>> Guard starting position set to FORWARD");
-			guardActor.transform.LookAt(Vector3.forward);
+			guardActor.transform.LookAt(guardActor.transform.position + Vector3.forward);
 		}
 	}
 	
@@ -431,7 +431,8 @@ public class Guard : Security, ISelectEditable, IPatrolable
 			selectionTile.renderer.enabled 			= isSelected;
 			
 			
-			SetWaypointsVisible(isSelected || showWaypointsWhenNotSelected);
+			waypointsVisible = isSelected || showWaypointsWhenNotSelected;
+			SetWaypointsVisible(waypointsVisible);
 		}
 	}
 	
