@@ -69,7 +69,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 		{
 			secondsWithinRange = value;
 		
-				// Shader _Cutoff values: 1f is mesh at zero fill, 0.98 is at 100% fill
+				// Shader _Cutoff values: 1f is mesh at zero fill, 0.02 is at 100% fill
 				// Clamp 100% fill to shader at 0.98
 				float shaderCutoff = 1.0f - ( (secondsWithinRange / SecondsToSteal) * 0.98f);
 				this.doorKeyTimerRenderer.material.SetFloat("_Cutoff", shaderCutoff);
@@ -142,7 +142,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 					PlaySuccessAudio();
 
 					// Make sure we're filled in
-					this.doorKeyTimerRenderer.material.SetFloat("_Cutoff", 1.0f);
+					this.doorKeyTimerRenderer.material.SetFloat("_Cutoff", 0.02f);
 				}
 
 				float newVal = this.SecondsWithinRange + Time.deltaTime;

@@ -37,7 +37,7 @@ public class PadlockAnimation : MonoBehaviour {
 
 			if(animationLerp >= 1)
 			{
-				Object.Destroy(this);
+				Object.Destroy(gameObject);
 			}
 		}
 	}

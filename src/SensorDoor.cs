@@ -59,6 +59,10 @@ public class SensorDoor : MonoBehaviour, IGMEventListener {
         FindDoubleDoorOtherHalf();
     }
 
+	public void OnDestroy() {
+		GameManager.DeregisterIGMEventListener(this);
+	}
+
 	public void Update() {
 		animationState.normalizedTime += speed * (opening && !locked ? Time.deltaTime : -Time.deltaTime);
 
