@@ -90,7 +90,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 	{
 		if(GameManager.Exists && GameManager.Instance.GetCurrentTiledLevel() == this)
 		{
-			GameManager.Instance.SetCurrentTiledLevel(this);
+			GameManager.Instance.SetCurrentTiledLevel(null);
 		}
 	}
 	
@@ -319,6 +319,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 		{
 			print ("Warning: Attempting to load invalid local level.");
 			Application.LoadLevel("MainMenu");
+			return;
 		}
 		
 		TextAsset xml = Resources.Load(levelFile) as TextAsset;
@@ -360,6 +361,22 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 				Destroy(treasures[0].gameObject);
 				treasures.RemoveAt(0);
 			}
+			while(securities.Count > 0)
+			{
+				Destroy(securities[0].gameObject);
+				securities.RemoveAt(0);
+			}
+			while(endZones.Count > 0)
+			{
+				Destroy(endZones[0].gameObject);
+				endZones.RemoveAt(0);
+			}
+			if(startZone != null)
+			{
+				Destroy(startZone.gameObject);
+				startZone = null;
+			}
+			sensorDoors.Clear();
 			
 			// Flags indicating readyness, etc.
 			string title = string.Empty;
@@ -535,6 +552,10 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 											}
 										}
 									}
+								}
+								else if(type == "SecurityCamera")
+								{
+									AddObstacle(x, y, "securitycamera");
 								}
 								else if(type == "MotionSensor")
 								{
@@ -1060,7 +1081,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 	{
 		foreach(Security s in securities)
 		{
-			Vector3 distVector = new Vector3(x, 0.5f, y) - s.transform.position;
+			Vector3 distVector = new Vector3(x, 0.0f, y) - s.transform.position;
 			if(distVector.magnitude < 0.5f)
 			{
 				return s;
