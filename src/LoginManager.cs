@@ -94,7 +94,7 @@ public sealed class LoginManager : MonoBehaviour, IGMEventListener {
 		isLoggingIn = true;
 		
 		loginRequest = this.gameObject.AddComponent<Downloader>();
-		loginRequest.StartDownload("http://www.dalvotra.com/masterthief/webservices/check_login.php");
+		loginRequest.StartDownload("https://www.dalvotra.com/masterthief/webservices/check_login.php");
 	}
 	
 	public void BeginCreateUser(string _username, string _displayName, string _password, string _passwordConfirm, string _email, string _emailConfirm)
@@ -119,7 +119,7 @@ public sealed class LoginManager : MonoBehaviour, IGMEventListener {
 		
 		createUserRequest = this.gameObject.AddComponent<Downloader>();
 		createUserRequest.SetCustomForm(form);
-		createUserRequest.StartDownload("http://www.dalvotra.com/masterthief/webservices/create_user.php");
+		createUserRequest.StartDownload("https://www.dalvotra.com/masterthief/webservices/create_user.php");
 		
 		isCreatingUser = true;
 	}
@@ -146,7 +146,7 @@ public sealed class LoginManager : MonoBehaviour, IGMEventListener {
 					
 					Debug.Log(loginRequest.text);
 					xmlDoc.LoadXml(loginRequest.text);
-					XmlNode rootNode = xmlDoc.ChildNodes[0];
+					XmlNode rootNode = xmlDoc.DocumentElement;
 					
 					// Verify that this is a reply document
 					if(rootNode == null || rootNode.Name != "login") {
@@ -188,12 +188,13 @@ public sealed class LoginManager : MonoBehaviour, IGMEventListener {
 						LoginFailed("Invalid access level specifier.");
 						return;
 					}
+					isLoggingIn = false;
 				}
 				else if(e.EventArgs[0] == createUserRequest) {
 					XmlDocument xmlDoc = new XmlDocument();
 					xmlDoc.XmlResolver = null;
 					xmlDoc.LoadXml(createUserRequest.text);
-					XmlNode rootNode = xmlDoc.ChildNodes[0];
+					XmlNode rootNode = xmlDoc.DocumentElement;
 					
 					// Verify that this is a reply document
 					if(rootNode == null || rootNode.Name != "createuser") {
@@ -215,14 +216,20 @@ public sealed class LoginManager : MonoBehaviour, IGMEventListener {
 					}
 					else {
 						accessLevel = AccessLevel.Player;
+						isCreatingUser = false;
 					}
 				}
+			}
+			// The request failed before any reply arrived
+			else if(e.EventType == "xmlDownloadError" && (e.EventArgs[0] == loginRequest || e.EventArgs[0] == createUserRequest)) {
+				LoginFailed("Could not reach the server.");
 			}
 
 		}
 		catch(Exception exception) {
 			Debug.Log("LoginManager: EventFired exception: " + exception.Message + 
 				" from event " + e.EventType);
+			LoginFailed("Invalid server response.");
 		}
 	}
 	

@@ -213,7 +213,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 			
 			// Set level list parser & downloader
 			editableLevelListDownloader = gameObject.AddComponent<Downloader>();
-			editableLevelListDownloader.StartDownload("http://www.gamestudio.example/masterthief/webservices/editable_level_list.php");
+			editableLevelListDownloader.StartDownload("https://www.gamestudio.example/masterthief/webservices/editable_level_list.php");
 			
 			editableLevelIDSelected = -1;
 			} break;
@@ -234,7 +234,7 @@ public class MainMenuGUI : MonoBehaviour, IGMEventListener {
 			
 			// Set level list parser & downloader
 			communityLevelListDownloader = gameObject.AddComponent<Downloader>();
-			communityLevelListDownloader.StartDownload("http://www.gamestudio.example/masterthief/webservices/level_list.php");
+			communityLevelListDownloader.StartDownload("https://www.gamestudio.example/masterthief/webservices/level_list.php");
 			} break;
 		}
 	}

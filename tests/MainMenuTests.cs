@@ -129,6 +129,7 @@ public class MainMenuTests : GameTest
 		Console("click Create");
 		Until("Story Mode");
 		Assert.Equal(LoginManager.AccessLevel.Player, LoginManager.Instance.LoginAccessLevel);
+		Assert.False(LoginManager.Instance.IsCreatingUser);
 		Assert.Contains("username=\"bob\"", File.ReadAllText(Store("accounts.xml")));
 	}
 
@@ -299,25 +300,33 @@ public class MainMenuTests : GameTest
 		string[] expected = { "Player", "Moderator", "Admin", "Please double-check your username and password.", "Invalid access level specifier." };
 		for (int i = 0; i < users.Length; i++) Assert.Equal(expected[i], Answer(users[i], passwords[i]));
 
-		// An answer that is no login document at all.
+		// Answers that are no login document at all, or not even XML, and one after an XML declaration.
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
+		string[] answers = { "<html><body>Not found</body></html>", "Not found", "<?xml version=\"1.0\"?><login valid=\"true\"><access level=\"player\"/></login>" };
+		string[] results = { "Invalid server response.", "Invalid server response.", "Player" };
 		using (HttpListener other = new HttpListener())
 		{
 			other.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			other.Start();
-			other.BeginGetContext(r =>
-			{
-				HttpListenerResponse reply = other.EndGetContext(r).Response;
-				byte[] body = Encoding.UTF8.GetBytes("<html><body>Not found</body></html>");
-				reply.OutputStream.Write(body, 0, body.Length);
-				reply.Close();
-			}, null);
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
-			Assert.Equal("Invalid server response.", Answer("pat", "secret"));
+			for (int i = 0; i < answers.Length; i++)
+			{
+				string answer = answers[i];
+				other.BeginGetContext(r =>
+				{
+					HttpListenerResponse reply = other.EndGetContext(r).Response;
+					byte[] body = Encoding.UTF8.GetBytes(answer);
+					reply.OutputStream.Write(body, 0, body.Length);
+					reply.Close();
+				}, null);
+				Assert.Equal(results[i], Answer("pat", "secret"));
+			}
 		}
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1");	// no server at all
+		Assert.Equal("Could not reach the server.", Answer("pat", "secret"));
 	}
 
 	static string Answer(string user, string password)
@@ -326,6 +335,7 @@ public class MainMenuTests : GameTest
 		login.BeginLogin(user, password);
 		Assert.True(login.IsLoggingIn);
 		Assert.True(StepUntil(() => login.LoginAccessLevel != LoginManager.AccessLevel.Unauthenticated || login.Error != null, 30f));
+		Assert.False(login.IsLoggingIn);
 		return login.Error ?? login.LoginAccessLevel.ToString();
 	}
 
