@@ -25,7 +25,7 @@ public class LevelUploader : MonoBehaviour
 		xml.WriteTo(x);
 		
 		// Byte array for network transit
-		ASCIIEncoding encoding = new ASCIIEncoding();
+		UTF8Encoding encoding = new UTF8Encoding();
 		byte[] output = encoding.GetBytes(stringWriter.ToString());
 		
 		print(output);
@@ -36,7 +36,7 @@ public class LevelUploader : MonoBehaviour
 		form.AddField("form_levelTitle", title);
 		if(publish) form.AddField("form_levelPublished", "Yes");
 		form.AddBinaryData("form_levelFile", output, "levelXml.level", "text/xml"); 
-		uploader = new WWW("http://www.dalvotra.com/masterthief/webservices/upload_level.php", form);
+		uploader = new WWW("https://www.dalvotra.com/masterthief/webservices/upload_level.php", form);
 		
 		state = UploadState.Uploading;
 		this.enabled = true;
@@ -51,7 +51,10 @@ public class LevelUploader : MonoBehaviour
 		switch(state)
 		{
 			case UploadState.Uploading:
-				if(uploader.isDone) {
+				if(uploader.error != null) {
+					state = UploadState.Error;
+				}
+				else if(uploader.isDone) {
 					state = UploadState.Completed;
 				}
 				break;

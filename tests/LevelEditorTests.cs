@@ -280,6 +280,11 @@ public class LevelEditorTests : GameTest
 		Clicks("Save Online");
 		Assert.True(StepUntil(() => File.Exists(System.IO.Path.Combine(DataFolder, "server", "levels", "1.level")), 5f));
 		Assert.Contains("title=\"Vault\"", File.ReadAllText(System.IO.Path.Combine(DataFolder, "server", "levels.xml")));
+		string server = Environment.GetEnvironmentVariable("GAME_SERVER");
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:1");	// the server is out of reach
+		Clicks("Save Online");
+		Assert.True(StepUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<LevelUploader>(), u => u.State == UploadState.Error), 5f));
+		Environment.SetEnvironmentVariable("GAME_SERVER", server);
 
 		Assert.False(Control("Test").Enabled);
 		Clicks("Zones");
