@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 public class HighScoreEntry : IComparable<HighScoreEntry>
@@ -111,7 +112,7 @@ public class LevelTimeDownloader : MonoBehaviour
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
             xmlDoc.LoadXml(xml);
-            XmlNode rootNode = xmlDoc.FirstChild;
+            XmlNode rootNode = xmlDoc.DocumentElement;
             bool user_found = false;
         
             if (rootNode.Name == "high_score_data")
@@ -131,7 +132,7 @@ public class LevelTimeDownloader : MonoBehaviour
                         if (child.Attributes["level_time"] != null)
                         {
                             string str = child.Attributes["level_time"].Value.ToString();
-                            float.TryParse(str, out newEntry.seconds);
+                            float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out newEntry.seconds);
                         }
 
                         if (newEntry.fbId == UCFacebook.Instance.Id

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class LevelTimeUploader : MonoBehaviour
 {
@@ -28,7 +29,7 @@ public class LevelTimeUploader : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("form_facebookId", playerId);
         form.AddField("form_levelId", levelHash);
-        form.AddField("form_levelTime", seconds.ToString("#.###"));
+        form.AddField("form_levelTime", seconds.ToString("0.###", CultureInfo.InvariantCulture));
 
         uploader = new WWW("http://www.dalvotra.com/masterthief/webservices/send_level_time.php", form);
         this.enabled = true;

@@ -71,7 +71,7 @@ public class MOTDFetcher : MonoBehaviour, IGMEventListener
 		try
 		{
 			doc.LoadXml(xmlDownloader.text);
-			XmlNode messagesNode = doc.FirstChild;
+			XmlNode messagesNode = doc.DocumentElement;
 			if (messagesNode == null)
 				return;
 

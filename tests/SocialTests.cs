@@ -194,6 +194,24 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void FriendsTimesAreRankedAlikeWhereTheDecimalMarkIsAComma()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			StartServer();
+			PlayFromMenu();
+			SendTime("100002", Player.TiledLevel.LevelHash, "1.5");
+			Win();
+			SignIn();
+			HighScoreDisplay display = Find<HighScoreDisplay>();
+			Assert.True(StepUntil(() => Texts(display.nameLabels).Take(2).SequenceEqual(new[] { "Kit Calloway", "Robin Marsh" })));
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+	}
+
+	[Fact]
 	public void ScreenshotsAndTheWinArePostedAndAFailedPostIsReported()
 	{
 		OpenMenu();
@@ -279,6 +297,16 @@ public class SocialTests : GameTest
 		Application.OpenedUrls.Clear();
 		Console("click MOTDLinkButton");
 		Assert.Equal(Environment.GetEnvironmentVariable("GAME_SERVER") + "/", Application.OpenedUrls.Single());
+	}
+
+	[Fact]
+	public void MessageOfTheDayIsReadAfterAnXmlDeclaration()
+	{
+		StartServer();
+		string file = System.IO.Path.Combine(DataFolder, "server", "motd.xml");
+		File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" + File.ReadAllText(file));
+		Assert.True(StepUntil(() => MOTDFetcher.Instance.GetMessageCount() == 1));
+		Assert.Equal("Message of the day", MOTDFetcher.Instance.GetMessage(0).title);
 	}
 
 	[Fact]
