@@ -90,6 +90,7 @@ public class Downloader : MonoBehaviour
                 {
                     if (downloader.error.Contains("timed out") && timeouts < 5)
                     {
+                        downloader.Dispose();
                         downloader = null;
                         StartDownload(url);
                         timeouts++;
@@ -109,7 +110,7 @@ public class Downloader : MonoBehaviour
                             downloadedBundles = new Dictionary<string, AssetBundle>();
                         }
 
-                        downloadedBundles.Add(url, downloader.assetBundle);   
+                        downloadedBundles[url] = downloader.assetBundle;   
                     }
 
                     state = DownloadState.Completed;

@@ -1,6 +1,9 @@
 // A TiledLevel round trip, through the game's own saving (SaveToXML(true), which writes
-// through LocalResourceManager into the data folder's levels/) and loading (BeginLoadFromFile).
+// through LocalResourceManager into the data folder's levels/) and loading (BeginLoadFromFile);
+// the download of a tile's asset bundle.
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -59,5 +62,34 @@ public class TiledLevelTests : GameTest
 		Assert.True(StepUntil(() => loaded.LevelHash != null));
 		Assert.Equal("RoundTrip", loaded.title);
 		Assert.Equal(saved, Describe(loaded));
+	}
+
+	[Fact]
+	public void TwoDownloadsOfTheSameTileBundleBothComplete()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		using (HttpListener other = new HttpListener())
+		{
+			other.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			other.Start();
+			for (int i = 0; i < 2; i++)
+				other.BeginGetContext(r =>
+				{
+					HttpListenerResponse reply = other.EndGetContext(r).Response;
+					byte[] body = System.Text.Encoding.UTF8.GetBytes("bundle");
+					reply.OutputStream.Write(body, 0, body.Length);
+					reply.Close();
+				}, null);
+			System.Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+			string url = "http://tiles.example/" + System.Guid.NewGuid().ToString("N") + "/floor.unity3d.PC";
+			GameObject holder = new GameObject("Tiles");
+			Downloader first = holder.AddComponent<Downloader>(), second = holder.AddComponent<Downloader>();
+			first.StartDownload(url);
+			second.StartDownload(url);
+			Assert.True(StepUntil(() => first.State == DownloadState.Completed && second.State == DownloadState.Completed));
+		}
 	}
 }
