@@ -352,7 +352,7 @@ internal class ServerStore
     }
 
 
-    // The game writes seconds with its own culture, so a decimal comma is read as a point.
+    // Seconds come with a decimal point; a decimal comma is read as a point too.
     private static bool TryParseSeconds(string text, out double seconds)
     {
         seconds = 0;
