@@ -80,6 +80,7 @@ public class Tileset : MonoBehaviour, IGMEventListener {
 				return;
 			}
 			if (listDownloader.isDone) {
+				// An Error until the list is read: a list that does not parse leaves it so.
 				state = TilesetDownloadState.Error;
 				tilesetXml = new XmlDocument();
 				tilesetXml.LoadXml(listDownloader.text);

@@ -84,6 +84,18 @@ public class MainMenuTests : GameTest
 		Assert.True(StepUntil(() => GameObject.Find("Player") != null, 30f), "the level never started");
 	}
 
+	/// <summary>Saves the level "Vault" to the local folder, logs in and plays it from Story Mode.</summary>
+	void PlayVaultFromStoryMode()
+	{
+		LocalResourceManager.Instance.SaveLevel("Vault", Level("Vault", false));
+		ToMenu();
+		Console("click Story Mode");
+		Until("Vault");
+		Console("click Vault");
+		Console("click Play");
+		Playing();
+	}
+
 	[Fact]
 	public void SplashLogosAndFacadeSkipWithEscapeToTheLoginScreen()
 	{
@@ -136,13 +148,7 @@ public class MainMenuTests : GameTest
 	[Fact]
 	public void StoryModePlaysALevelOfTheFolderWithPauseResumeAndExit()
 	{
-		LocalResourceManager.Instance.SaveLevel("Vault", Level("Vault", false));
-		ToMenu();
-		Console("click Story Mode");
-		Until("Vault");
-		Console("click Vault");
-		Console("click Play");
-		Playing();
+		PlayVaultFromStoryMode();
 		Until("Pause");
 		Assert.True(Shows("Loot remaining:") && Shows("1"));
 		Console("click Pause");
@@ -163,13 +169,7 @@ public class MainMenuTests : GameTest
 	public void OnAPhoneTheJoystickWalksTheThiefToTheTreasureAndTheExit()
 	{
 		Environment.SetEnvironmentVariable("GAME_PLATFORM", "Android");
-		LocalResourceManager.Instance.SaveLevel("Vault", Level("Vault", false));
-		ToMenu();
-		Console("click Story Mode");
-		Until("Vault");
-		Console("click Vault");
-		Console("click Play");
-		Playing();
+		PlayVaultFromStoryMode();
 		Vector3 at = UICamera.eventHandler.camera.WorldToScreenPoint(GameObject.Find("Thumb").transform.position);
 		Console(string.Format(System.Globalization.CultureInfo.InvariantCulture, "touch 0 {0} {1} Began", at.x, at.y));
 		Console(string.Format(System.Globalization.CultureInfo.InvariantCulture, "touch 0 {0} {1} Moved", at.x + 100f, at.y));

@@ -66,20 +66,6 @@ namespace UnityEngine
 
 		internal static string ScreenSetting { get { return Setting("GAME_SCREEN", "1024x768@96"); } }
 
-		/// <summary>Reads a screen in the form 480x320@163 (width x height @ dpi); else 1024 x 768 at 96 dpi.</summary>
-		internal static void ParseScreen(string value, out int width, out int height, out float dpi)
-		{
-			string[] parts = value.Split('x', '@');
-			if (parts.Length != 3 || !int.TryParse(parts[0], out width) || !int.TryParse(parts[1], out height)
-				|| !float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dpi)
-				|| width <= 0 || height <= 0 || dpi < 0f)
-			{
-				width = 1024;
-				height = 768;
-				dpi = 96f;
-			}
-		}
-
 		// Registries --------------------------------------------------------------------------
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }

@@ -8,13 +8,27 @@ namespace UnityEngine
 		static int w, h;
 		static float d;
 
+		/// <summary>Reads a screen in the form 480x320@163 (width x height @ dpi); else 1024 x 768 at 96 dpi.</summary>
+		static void Parse(string value, out int width, out int height, out float dpi)
+		{
+			string[] parts = value.Split('x', '@');
+			if (parts.Length != 3 || !int.TryParse(parts[0], out width) || !int.TryParse(parts[1], out height)
+				|| !float.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dpi)
+				|| width <= 0 || height <= 0 || dpi < 0f)
+			{
+				width = 1024;
+				height = 768;
+				dpi = 96f;
+			}
+		}
+
 		// Reads the setting again when it has changed; SetResolution holds until then.
 		static void Read()
 		{
 			string now = Engine.ScreenSetting;
 			if (now == setting) return;
 			setting = now;
-			Engine.ParseScreen(now, out w, out h, out d);
+			Parse(now, out w, out h, out d);
 		}
 
 		public static int width { get { Read(); return w; } }
