@@ -19,7 +19,7 @@ public class ClockCounter : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        float currentTime = GameManager.Instance.ActiveLevelPlayer ? (float)GameManager.Instance.ActiveLevelPlayer.Timer.Time : 0.0f;
+        float currentTime = GameManager.Instance.ActiveLevelPlayer ? GameManager.Instance.ActiveLevelPlayer.Timer.Time : 0.0f;
         TimeSpan ts = TimeSpan.FromSeconds(currentTime);
         label.text = String.Format("{0:00}:{1:00}.{2:00}", ts.Minutes, ts.Seconds, 
                                    (ts.Milliseconds / 10));

@@ -709,7 +709,7 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
     {
         if (this.selectedTiles != null && selectedTiles.Count > 0)
         {
-            return (Guard)(object)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "guard");
+            return (Guard)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "guard");
         }
 
         return null;
@@ -729,7 +729,7 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
     {
         if (this.selectedTiles != null && selectedTiles.Count > 0)
         {
-            return (SecurityCamera)(object)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "securitycamera");
+            return (SecurityCamera)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "securitycamera");
         }
 
         return null;
@@ -739,7 +739,7 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
     {
         if (this.selectedTiles != null && selectedTiles.Count > 0)
         {
-            return (MotionSensor)(object)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "motionsensor");
+            return (MotionSensor)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "motionsensor");
         }
 
         return null;
@@ -749,7 +749,7 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
     {
         if (this.selectedTiles != null && selectedTiles.Count > 0)
         {
-            return (PressureSensor)(object)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "pressuresensor");
+            return (PressureSensor)tiledLevel.AddObstacle(selectedTiles[0].x, selectedTiles[0].y, "pressuresensor");
         }
 
         return null;

@@ -140,7 +140,7 @@ public class LevelPlayer : MonoBehaviour, IGMEventListener {
             this.SetLevelState( LevelState.Paused );
         }
         else if( e.EventType == "ResumeLevel" ) {
-            LevelState newState = (LevelState) ((this.PrePauseLevelState == LevelState.Starting) ? LevelState.Playing : this.PrePauseLevelState);
+            LevelState newState = (this.PrePauseLevelState == LevelState.Starting) ? LevelState.Playing : this.PrePauseLevelState;
             this.SetLevelState( newState );
             Time.timeScale = 1;
         }

@@ -68,7 +68,7 @@ public class LosePanel : MonoBehaviour, IGMEventListener
     {
         if (tweenPosition == null)
         {
-            tweenPosition = gameObject.AddComponent<TweenPosition>() as TweenPosition;
+            tweenPosition = gameObject.AddComponent<TweenPosition>();
             tweenPosition.from = GetOffScreenAtTopPosition();
             tweenPosition.to = Vector3.zero;
             tweenPosition.method = UITweener.Method.EaseInOut;
@@ -81,7 +81,7 @@ public class LosePanel : MonoBehaviour, IGMEventListener
     {
         if (tweenPosition == null)
         {
-            tweenPosition = gameObject.AddComponent<TweenPosition>() as TweenPosition;
+            tweenPosition = gameObject.AddComponent<TweenPosition>();
             tweenPosition.from = Vector3.zero;
             tweenPosition.to = -GetOffScreenAtTopPosition();
             tweenPosition.method = UITweener.Method.EaseInOut;

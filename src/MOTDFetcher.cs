@@ -30,7 +30,7 @@ public class MOTDFetcher : MonoBehaviour, IGMEventListener
 				else
 				{
 					GameObject go = new GameObject("_MOTDFetcher");
-					instance = go.AddComponent<MOTDFetcher>() as MOTDFetcher;
+					instance = go.AddComponent<MOTDFetcher>();
 					DontDestroyOnLoad(instance);
 				}
 			}

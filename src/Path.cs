@@ -27,7 +27,7 @@ public class Path : MonoBehaviour {
 
 	public void Clear() {
 		for(int i = 0; i < nodes.Count; i++) {
-			Destroy((Object)nodes[i]);
+			Destroy(nodes[i]);
 		}
 		nodes.Clear();
 	}
