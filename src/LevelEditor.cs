@@ -258,7 +258,7 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
 
         if (sceneDragFingerId >= 0)
         {
-            Vector3 pos = (sceneDragFingerId == 10000) ? Input.mousePosition : (Vector3)TouchTracker.TouchById(sceneDragFingerId).position;
+            Vector3 pos = (sceneDragFingerId == TouchTracker.LEFT_MOUSE_BUTTON) ? Input.mousePosition : (Vector3)TouchTracker.TouchById(sceneDragFingerId).position;
             if (firstDragFrame)
                 moveInput = Vector3.zero;
             else
@@ -347,7 +347,7 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
                 {
                     int fingerId = (int)e.EventArgs[0];
                     
-                    Vector2 fingerPos = (fingerId == 10000) ? (Vector2)Input.mousePosition : TouchTracker.TouchById(fingerId).position;
+                    Vector2 fingerPos = (fingerId == TouchTracker.LEFT_MOUSE_BUTTON) ? (Vector2)Input.mousePosition : TouchTracker.TouchById(fingerId).position;
                     Ray guiRay = editorCamera.camera.ScreenPointToRay(fingerPos);
                     RaycastHit hit;
                     bool hitSelector = touchSelectionPlane.collider.Raycast(guiRay, out hit, 100f);
