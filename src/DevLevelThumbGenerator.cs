@@ -45,10 +45,10 @@ public class DevLevelThumbGenerator : MonoBehaviour {
 			
 			// This is the centre of a grid whose tiles sit at integer positions; a 16-wide level
 			// gives 16/2 - 0.5 = 7.5, the midpoint of columns 0 through 15.
-			float width = GameManager.Instance.ActiveLevelPlayer.TiledLevel.LevelWidth / 2f - 0.5f;
-			float height = GameManager.Instance.ActiveLevelPlayer.TiledLevel.LevelDepth / 2f - 0.5f;
+			float centreX = GameManager.Instance.ActiveLevelPlayer.TiledLevel.LevelWidth / 2f - 0.5f;
+			float centreZ = GameManager.Instance.ActiveLevelPlayer.TiledLevel.LevelDepth / 2f - 0.5f;
 			
-			Camera.main.transform.position = new Vector3(width, 7, height);
+			Camera.main.transform.position = new Vector3(centreX, 7, centreZ);
 			Camera.main.transform.eulerAngles = new Vector3(90f, 0, 0);
 			Camera.main.orthographic = true;
 			// The orthographic size is half the view's height in world units, so using the larger

@@ -133,7 +133,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 					// Beware of double counting, as we're calling this little statement in Update()
 					this.HasBeenStolen = true;
 					
-					this.UpdateParticleRenderering();
+					this.UpdateParticleRendering();
 					
 					// Event that this key has been taken!
 					GameManager.Instance.FireEventWithName(DOOR_KEY_ACQUIRED_EVENT, new object[] {this});
@@ -186,7 +186,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 			this.bitStreamAnimation.fromTransform = this.transform;
 			this.bitStreamAnimation.toTransform = player.satchelTransform;
 			
-			UpdateParticleRenderering();
+			UpdateParticleRendering();
 
 			if (!this.HasBeenStolen)
 				PlaySniffingAudio();
@@ -200,7 +200,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 		{
 			this.playerWithinRange = false;
 			
-			UpdateParticleRenderering();
+			UpdateParticleRendering();
 
 			if(!this.HasBeenStolen)
 				PlayFailureAudio();
@@ -208,7 +208,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 	}
 	#endregion
 	
-	void UpdateParticleRenderering()
+	void UpdateParticleRendering()
 	{
 	}
 	
@@ -288,7 +288,7 @@ public class DoorKey : MonoBehaviour, IGMEventListener, IResettable, ISaveRestor
 		this.playerWithinRange = false;
 		this.HasBeenStolen = false;
 		this.doorKeyMeshRenderer.material.color = this.KeyColor;
-		this.UpdateParticleRenderering();
+		this.UpdateParticleRendering();
 		this.bitStreamAnimation.Alpha = 0.0f;
 		this.SecondsWithinRange = 0.0f;
 

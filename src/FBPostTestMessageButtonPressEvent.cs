@@ -2,18 +2,18 @@ using UnityEngine;
 
 public class FBPostTestMessageButtonPressEvent : MonoBehaviour
 {
-    bool postScreenie = false;
+    bool postMessage = false;
     public void OnClick()
     {
-        postScreenie = true;
+        postMessage = true;
     }
     
     public void OnGUI()
     {
-        if (postScreenie)
+        if (postMessage)
         {
             UCFacebook.Instance.PostMessage("More testing for Master Thieves...");
-            postScreenie = false;
+            postMessage = false;
         }
     }
 }

@@ -6,7 +6,7 @@ using System.Linq;
 public class Guard : Security, ISelectEditable, IPatrolable
 {
 	public const string 	XML_NODE_TYPE = 			"guard";
-	public const float 		turnSpeedPerSecond = 		300f;
+	public const float 		editPanelWidth = 		300f;
 	
 	public Patrol			patrol;
 	public int 				startTileX;
@@ -321,7 +321,7 @@ public class Guard : Security, ISelectEditable, IPatrolable
 	public void DrawEditableGUI(LevelEditor levelEditor) 
 	{
 	        
-		GUI.Box(GUIRectTracker.Instance.CreateRect(0f, 100f, turnSpeedPerSecond, Screen.height - 200f), "Edit Guard");
+		GUI.Box(GUIRectTracker.Instance.CreateRect(0f, 100f, editPanelWidth, Screen.height - 200f), "Edit Guard");
 		
 		
 		float topPadding 		= 140f;
@@ -329,7 +329,7 @@ public class Guard : Security, ISelectEditable, IPatrolable
 		float buttonHeight 		= 40f;
 		float halfPadding 		= 5f;
 		
-		if (GUI.Button(new Rect(halfPadding, topPadding, turnSpeedPerSecond -  halfPadding*2f, buttonHeight), "Delete Guard")) 
+		if (GUI.Button(new Rect(halfPadding, topPadding, editPanelWidth -  halfPadding*2f, buttonHeight), "Delete Guard")) 
 		{
 			levelEditor.RemoveSecurity(this);
 			if (changeSelectableCallback != null)
@@ -345,7 +345,7 @@ public class Guard : Security, ISelectEditable, IPatrolable
 			GUI.enabled = false;
 		}
 		
-		if (GUI.Button(new Rect(halfPadding, topPadding, turnSpeedPerSecond - halfPadding*2f, buttonHeight), "Deselect Guard"))
+		if (GUI.Button(new Rect(halfPadding, topPadding, editPanelWidth - halfPadding*2f, buttonHeight), "Deselect Guard"))
 		{
 			if (changeSelectableCallback != null)
 			{
@@ -356,14 +356,14 @@ public class Guard : Security, ISelectEditable, IPatrolable
 		topPadding += buttonHeight + padding;
 		GUI.enabled = guiEnabled;
 		
-		if (GUI.Button(new Rect(halfPadding, topPadding, turnSpeedPerSecond - halfPadding*2f, buttonHeight), "Scroll to Selected Guard"))
+		if (GUI.Button(new Rect(halfPadding, topPadding, editPanelWidth - halfPadding*2f, buttonHeight), "Scroll to Selected Guard"))
 		{
 		}
 		
 		
 		topPadding += buttonHeight + padding;
 		
-		if (GUI.Button(new Rect(halfPadding, topPadding, turnSpeedPerSecond - halfPadding*2f, buttonHeight), "Add New Waypoint"))
+		if (GUI.Button(new Rect(halfPadding, topPadding, editPanelWidth - halfPadding*2f, buttonHeight), "Add New Waypoint"))
 		{
 			Waypoint wp 			= levelEditor.AddWaypoint();
 			
@@ -378,7 +378,7 @@ public class Guard : Security, ISelectEditable, IPatrolable
 		}
 		
 		topPadding += buttonHeight + padding;
-		float halfWidth 			= (turnSpeedPerSecond - halfPadding*3f)/2f;
+		float halfWidth 			= (editPanelWidth - halfPadding*3f)/2f;
 		GUI.Label(new Rect(halfPadding, topPadding, halfWidth, buttonHeight),  string.Format("Total Patrol Time:"));
 		guiEnabled 		= GUI.enabled;
 		GUI.enabled 	= false;
@@ -389,15 +389,15 @@ public class Guard : Security, ISelectEditable, IPatrolable
 		
 		topPadding += buttonHeight + padding;
 		
-		showWaypointsWhenNotSelected = GUI.Toggle(new Rect(halfPadding, topPadding, turnSpeedPerSecond - halfPadding*2f, buttonHeight), showWaypointsWhenNotSelected, "Always Show Waypoints");
+		showWaypointsWhenNotSelected = GUI.Toggle(new Rect(halfPadding, topPadding, editPanelWidth - halfPadding*2f, buttonHeight), showWaypointsWhenNotSelected, "Always Show Waypoints");
 		
 		topPadding += buttonHeight + padding;
 		
-		GUI.Label(new Rect(halfPadding, topPadding, turnSpeedPerSecond - halfPadding*2f, 25f),  string.Format("Waypoints:"));
+		GUI.Label(new Rect(halfPadding, topPadding, editPanelWidth - halfPadding*2f, 25f),  string.Format("Waypoints:"));
 		topPadding += buttonHeight + padding;
 		
 		// updated every gui call
-		waypointSelectionList.boundingRect = new Rect(halfPadding, topPadding, turnSpeedPerSecond - halfPadding*2f, 200f);
+		waypointSelectionList.boundingRect = new Rect(halfPadding, topPadding, editPanelWidth - halfPadding*2f, 200f);
 		
 		if (patrol != null)
 		{

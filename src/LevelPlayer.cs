@@ -28,8 +28,8 @@ public class LevelPlayer : MonoBehaviour, IGMEventListener {
     private bool hasPostedLevelTimeToFacebook = false;
     public bool HasPostedLevelTimeToFacebook { get { return this.hasPostedLevelTimeToFacebook; } }
 
-    private bool hasReuqestedLevelTimeDownload;
-    public bool HasRequestedLevelTimeDownload { get { return this.hasReuqestedLevelTimeDownload; } }
+    private bool hasRequestedLevelTimeDownload;
+    public bool HasRequestedLevelTimeDownload { get { return this.hasRequestedLevelTimeDownload; } }
 
     public int ActiveTreasures {
         get { return activeTreasures; }
@@ -163,7 +163,7 @@ public class LevelPlayer : MonoBehaviour, IGMEventListener {
             Debug.Log( "LevelPlayer: Received time uploaded message." );
             if(UCFacebook.Instance.LoggedIn) {
                 LevelTimeDownloader.DownloadHighScoreList( tiledLevel.LevelHash, UCFacebook.Instance.Id, gameObject );
-                hasReuqestedLevelTimeDownload = true;
+                hasRequestedLevelTimeDownload = true;
             }
         }
         else if( e.EventType == "PostedScoreToFacebook" ) {
@@ -298,7 +298,7 @@ public class LevelPlayer : MonoBehaviour, IGMEventListener {
             
             Time.timeScale = 1;
             this.hasPostedLevelTimeToFacebook = false;
-            hasReuqestedLevelTimeDownload = false;
+            hasRequestedLevelTimeDownload = false;
             break;
         case LevelState.Lost:
             Time.timeScale = 1;

@@ -12,7 +12,7 @@ public class MotionSensor : Security, ISelectEditable
 	private MotionSensorBeam		motionSensorBeam;
 	private LineRenderer[]			lineRenderer;
 	
-	private bool					showWaypointsWhenNotSelected	= true;
+	private bool					showBeamWhenNotSelected	= true;
 	private bool 					isSelected;
 	private Action<ISelectEditable> changeSelectableCallback;
 	
@@ -262,7 +262,7 @@ public class MotionSensor : Security, ISelectEditable
 		
 		topPadding += buttonHeight + padding;
 		
-		showWaypointsWhenNotSelected = GUI.Toggle(new Rect(halfPadding, topPadding, 300f - halfPadding*2f, buttonHeight), showWaypointsWhenNotSelected, "Always Show Beam");
+		showBeamWhenNotSelected = GUI.Toggle(new Rect(halfPadding, topPadding, 300f - halfPadding*2f, buttonHeight), showBeamWhenNotSelected, "Always Show Beam");
     }
 	
 	public void SetSelected(bool isSelected)
@@ -275,7 +275,7 @@ public class MotionSensor : Security, ISelectEditable
 			endSelectionTile.renderer.enabled 		= isSelected;
 		}
 
-		SetLineRendererVisible(isSelected || showWaypointsWhenNotSelected);
+		SetLineRendererVisible(isSelected || showBeamWhenNotSelected);
 	}
 	
 	public void SetChangeSelectedDelegate(Action<ISelectEditable> del)

@@ -129,13 +129,13 @@ public class PadlockAnimation : MonoBehaviour {
 
 	public static PadlockAnimation PadlockAnimationAtPosition(Vector3 desiredPosition)
 	{
-		PadlockAnimation[] teleports = FindObjectsOfType(typeof(PadlockAnimation)) as PadlockAnimation[];
+		PadlockAnimation[] padlocks = FindObjectsOfType(typeof(PadlockAnimation)) as PadlockAnimation[];
 		
-		foreach(PadlockAnimation teleport in teleports)
+		foreach(PadlockAnimation padlock in padlocks)
 		{
-			if(Vector3.Distance(teleport.transform.position, desiredPosition) < 0.5f)
+			if(Vector3.Distance(padlock.transform.position, desiredPosition) < 0.5f)
 			{
-				return teleport;
+				return padlock;
 			}
 		}
 

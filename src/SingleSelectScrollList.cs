@@ -39,7 +39,7 @@ public class SingleSelectScrollList
 
         float contentsHeight = ( 20 * objectList.Count ) + ( this.paddingBetweenButtons * ( objectList
                                                                                                .Count - 1 ) );
-        float horizPadding = contentsHeight > this.boundingRect.height
+        float contentsWidth = contentsHeight > this.boundingRect.height
                                  ? this.boundingRect.width
                                    - GUI.skin.verticalScrollbar.fixedWidth - 1
                                  : this.boundingRect.width;
@@ -50,7 +50,7 @@ public class SingleSelectScrollList
 
         // draw the scrolable area
         this.scrollVec = GUI.BeginScrollView( this.boundingRect, this.scrollVec,
-                                              new Rect( 0, 0, horizPadding, innerRectHeight ) );
+                                              new Rect( 0, 0, contentsWidth, innerRectHeight ) );
 
         float currentVerticalPos = 0.0f;
         GUIStyle tmpUnselectedStyle = this.unselectedButtonStyle == null
@@ -63,7 +63,7 @@ public class SingleSelectScrollList
         for( int i = 0; i < objectList.Count; i++ )
         {
             IListSelectable curObj = objectList[i];
-            if( GUI.Button( new Rect( 0, currentVerticalPos, horizPadding, 20 ),
+            if( GUI.Button( new Rect( 0, currentVerticalPos, contentsWidth, 20 ),
                             curObj.GetListSelectableString( mode ),
                             currentlySelected == curObj ? tmpSelectedStyle : tmpUnselectedStyle ) )
             {

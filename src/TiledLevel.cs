@@ -381,7 +381,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 			// Flags indicating readyness, etc.
 			string title = string.Empty;
 			string author = string.Empty;
-			bool isGridFound = false;
+			bool isTilesetFound = false;
 			
 			// Set level data, but wait on the grid & dependencies until the tile types load up.
 			XmlNode root = xmlDocument.ChildNodes[0];
@@ -399,7 +399,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 					}
 					else if(node.Name == "tileset")
 					{
-						isGridFound = true;
+						isTilesetFound = true;
 						tilesetLocation = node.Attributes["string"].Value;
 						LoadTileset();
 						loadWaitingOnTileset = xmlDocument;
@@ -413,7 +413,7 @@ public class TiledLevel : MonoBehaviour, IGMEventListener
 			}
 			
 			// Sanity checks; if any of these aren't met, abort!
-			if(!isGridFound)
+			if(!isTilesetFound)
 			{
 				print ("Warning: The specified level was missing critical data. Aborting.");
 				Application.LoadLevel("MainMenu");

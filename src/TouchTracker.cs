@@ -101,8 +101,8 @@ public class TouchTracker : MonoBehaviour {
 							//Pinch!
 							if (firedDragEventIds.Count == 1) {
 								int trackedFinger = firedDragEventIds[0];
-								GMEvent tdStarted = new GMEvent("touchTrackerDragEnded", trackedFinger);
-								GameManager.Instance.FireEvent(tdStarted);
+								GMEvent dEnded = new GMEvent("touchTrackerDragEnded", trackedFinger);
+								GameManager.Instance.FireEvent(dEnded);
 								
 								pinchEventTouchIds[0] = trackedFinger;
 								pinchEventTouchIds[1] = Input.touches[i].fingerId;
