@@ -76,8 +76,7 @@ public class GMEvent
     /// </returns>
     public override string ToString()
     {
-		string result = string.Format("[GMEvent: EventType={0}, EventArgs={1}]", EventType, EventArgs);
-		return result;
+		return string.Format("[GMEvent: EventType={0}, EventArgs={1}]", EventType, EventArgs);
     }
 
     private object[] eventArgs;

@@ -266,7 +266,7 @@ public class Guard : Security, ISelectEditable, IPatrolable
 		}
 		
 		d.transform.parent 			= spineTransform;
-		d.transform.localPosition 	= new Vector3(0.1f*1.0f, 0, -0.1f*1.0f);
+		d.transform.localPosition 	= new Vector3(0.1f, 0, -0.1f);
 	}
 	
 	public override void Reset()

@@ -43,8 +43,7 @@ public class LevelCollection {
 				TextAsset textAsset = Resources.Load(relativePath, typeof(TextAsset)) as TextAsset;
 				
 				StringReader reader = new StringReader(textAsset.text);
-				LevelCollection lc = serializer.Deserialize(reader) as LevelCollection;
-				return lc;
+				return serializer.Deserialize(reader) as LevelCollection;
 			} catch(System.Exception e) {
 				// Logged as an ordinary message rather than an error, so callers must check the
 				// result for null.

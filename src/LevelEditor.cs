@@ -36,8 +36,6 @@ public class LevelEditor : MonoBehaviour, IGMEventListener
         get { return tiledLevel; }
     }
 
-    private static Dictionary<string, int> bg;
-
     public bool MultiSelectMode
     {
         get { return state == LevelEditorMode.MultiSelection; }

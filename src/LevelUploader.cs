@@ -19,10 +19,9 @@ public class LevelUploader : MonoBehaviour
 	// Begin upload
 	public void StartUpload(string url, string title, bool publish, System.Xml.XmlDocument xml)
 	{
-		string outerXml = xml.OuterXml;
 		var stringWriter = new System.IO.StringWriter();
-		XmlTextWriter x = new XmlTextWriter(stringWriter);
-		xml.WriteTo(x);
+		XmlTextWriter xmlWriter = new XmlTextWriter(stringWriter);
+		xml.WriteTo(xmlWriter);
 		
 		// Byte array for network transit
 		UTF8Encoding encoding = new UTF8Encoding();

@@ -20,8 +20,8 @@ public class PathFollower : MonoBehaviour {
 
 				Vector3 difference = currentNode.transform.position - transform.position;
 				
-				if(difference.sqrMagnitude > maxSpeed * Time.deltaTime * maxSpeed * (Time.deltaTime)) {
-					transform.position += difference.normalized * (1) * Time.deltaTime * maxSpeed;
+				if(difference.sqrMagnitude > maxSpeed * Time.deltaTime * maxSpeed * Time.deltaTime) {
+					transform.position += difference.normalized * Time.deltaTime * maxSpeed;
 				}  else {
 					transform.position = currentNode.transform.position;
 					path.ReachedCurrentNode();

@@ -69,9 +69,7 @@ public class ScreenshotManager : MonoBehaviour
 			// Encode the Texture2D into a JPG
 			JPGEncoder encoder = new JPGEncoder(tex, 85.0f);
 			encoder.doEncoding();
-			byte[] bytes = encoder.GetBytes();
-			
-			return bytes;
+			return encoder.GetBytes();
 		}
 		else
 		{
